@@ -1,0 +1,12 @@
+namespace Sgry.TelnoRix.Gui
+{
+	/// <summary>
+	/// CRLF is zero, making it the default end-of-line code.
+	/// </summary>
+	public enum EolCode
+	{
+		CRLF,
+		CR,
+		LF,
+	}
+}
