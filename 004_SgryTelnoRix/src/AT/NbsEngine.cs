@@ -793,7 +793,7 @@ namespace Sgry.TelnoRix.AT
 				}
 
 				// eiji
-				if( value.EnglishCoding == EnglishCoding.NotInterpret )
+				if( value.EnglishCoding == EnglishCoding.Grade1 )
 				{
 					NbsEngine.PinCtrlSetPinEiji( 0 );
 				}

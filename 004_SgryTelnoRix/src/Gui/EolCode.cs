@@ -8,5 +8,9 @@ namespace Sgry.TelnoRix.Gui
 		CRLF,
 		CR,
 		LF,
+		/// <summary>
+		/// Keeps the line ends as they are.
+		/// </summary>
+		None,
 	}
 }
