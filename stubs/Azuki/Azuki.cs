@@ -6,7 +6,7 @@
 using System;
 using System.Windows.Forms;
 
-namespace Sgry.Azuki.Windows
+namespace Sgry.Azuki.WinForms
 {
 	public class AzukiControl : TextBox
 	{
@@ -48,5 +48,15 @@ namespace Sgry.Azuki.Windows
 			}
 			base.OnKeyPress( e );
 		}
+	}
+}
+
+namespace Sgry.Azuki.Windows
+{
+	/// <summary>
+	/// The same control under the component's older namespace, which AiBEdit also imports.
+	/// </summary>
+	public class AzukiControl : Sgry.Azuki.WinForms.AzukiControl
+	{
 	}
 }
