@@ -43,7 +43,6 @@ namespace Sgry.TelnoRix.AT
 
 			// the available COM ports, the current port even if it is not available now, and USB
 			_Ports = new List<int>( NbsEngine.GetAvailableComPorts() );
-			_Ports.Remove( NbsEngine.UsbPortID );
 			if( _Ports.Contains(config.ComPort) == false && config.ComPort != NbsEngine.UsbPortID )
 				_Ports.Add( config.ComPort );
 			_Ports.Add( NbsEngine.UsbPortID );
