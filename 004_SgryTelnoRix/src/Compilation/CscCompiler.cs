@@ -69,7 +69,7 @@ namespace Sgry.TelnoRix.Compilation
 				{
 					// Error code 2 means the executable could not be found, so it surfaces as a
 					// missing-file error.
-					if( ex.ErrorCode == 2 )
+					if( ex.NativeErrorCode == 2 )
 						throw new FileNotFoundException( ex.Message, ex );
 					else
 						throw ex;
