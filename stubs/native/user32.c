@@ -1,0 +1,108 @@
+/*
+ * Stand-in for the entry points of Windows' user32.dll that the suite calls through DllImport
+ * (NbsEngine's message-sink window, Sgry.EditUtl, Sgry.Win32), so that the code runs here; it is
+ * not Windows, and Mono's Windows Forms need none of it. Each answers as Windows does when nothing
+ * happens: message result 0, no parent, no caret, no key down, no beep.
+ *
+ * Only window classes and windows are kept: RegisterClassW remembers a class name (registered
+ * again, the class keeps its atom, so a new NbsEngine after Dispose gets its sink; Windows would
+ * refuse), CreateWindowEx gives a distinct handle for a registered class (0 for an unknown one) and
+ * DestroyWindow frees it. No message reaches these windows.
+ */
+#include <stdint.h>
+#include <string.h>
+#include "utf16.h"
+
+#define MAX_CLASSES 16
+
+typedef struct
+{
+	unsigned int style;
+	void* wndProc;
+	int classExtra;
+	int windowExtra;
+	void* instance;
+	void* icon;
+	void* cursor;
+	void* backgroundBrush;
+	const unsigned short* menuName;
+	const unsigned short* className;
+} WNDCLASSW;
+
+typedef struct Window
+{
+	struct Window* next;
+	int classIndex;
+} Window;
+
+static char* _ClassNames[MAX_CLASSES];
+static int _ClassCount;
+static Window* _Windows;
+
+static int FindClass( const char* name )
+{
+	int i;
+	for( i = 0; name != NULL && i < _ClassCount; i++ )
+	{
+		if( strcmp( _ClassNames[i], name ) == 0 )
+			return i;
+	}
+	return -1;
+}
+
+/* Returns the class atom, or 0 on failure. */
+unsigned short RegisterClassW( const WNDCLASSW* wndClass )
+{
+	char* name = Utf16ToUtf8( wndClass->className );
+	int index = FindClass( name );
+	if( 0 <= index || name == NULL || _ClassCount == MAX_CLASSES )
+	{
+		free( name );
+		return (0 <= index) ? (unsigned short)(0xC000 + index) : 0;
+	}
+	_ClassNames[_ClassCount] = name;
+	return (unsigned short)(0xC000 + _ClassCount++);
+}
+
+/* Imported under this name with the default (ANSI) char set: the class name comes as UTF-8. */
+void* CreateWindowEx( unsigned int exStyle, const char* className, const char* windowName,
+		unsigned int style, int x, int y, int width, int height,
+		void* parent, void* menu, void* instance, void* param )
+{
+	int index = FindClass( className );
+	Window* window;
+	if( index < 0 )
+		return NULL;
+	window = malloc( sizeof(Window) );
+	window->classIndex = index;
+	window->next = _Windows;
+	_Windows = window;
+	return window;
+}
+
+int DestroyWindow( void* hWnd )
+{
+	Window** link;
+	for( link = &_Windows; *link != NULL; link = &(*link)->next )
+	{
+		if( *link == hWnd )
+		{
+			*link = (*link)->next;
+			free( hWnd );
+			return 1;
+		}
+	}
+	return 0;
+}
+
+intptr_t SendMessageW( void* hWnd, int msg, intptr_t wParam, intptr_t lParam ) { return 0; }
+short GetKeyState( int keyCode ) { return 0; }
+void keybd_event( unsigned char vk, unsigned char scanCode, unsigned int flags, void* extraInfo ) {}
+int MessageBeep( unsigned int type ) { return 0; }
+int ShowWindow( void* hWnd, int command ) { return 0; }
+void* GetParent( void* hWnd ) { return NULL; }
+int GetWindowRect( void* hWnd, void* rect ) { return 0; }
+int GetCaretPos( void* point ) { return 0; }
+int SetCaretPos( int x, int y ) { return 0; }
+intptr_t GetWindowLongW( void* hWnd, int index ) { return 0; }
+intptr_t SetWindowLongW( void* hWnd, int index, intptr_t newLong ) { return 0; }
