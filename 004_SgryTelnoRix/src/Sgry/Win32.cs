@@ -58,9 +58,13 @@ namespace Sgry
 		#region Controls
 		/// <summary>
 		/// Gets the index of the item that has the focus rectangle in a list box, or -1 if none.
+		/// In a single-selection list box that is the selected item, which the control knows.
 		/// </summary>
 		public static int ListBox_GetFocusedItemIndex( IntPtr listBox )
 		{
+			ListBox box = Control.FromHandle( listBox ) as ListBox;
+			if( box != null && box.SelectionMode == SelectionMode.One )
+				return box.SelectedIndex;
 			return SendMessage( listBox, LB_GETCARETINDEX, IntPtr.Zero, IntPtr.Zero ).ToInt32();
 		}
 		#endregion
