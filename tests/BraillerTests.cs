@@ -1,0 +1,145 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Sgry.TelnoRix.AT;
+using Sgry.TelnoRix.Gui;
+using Xunit;
+
+namespace Sgry.TelnoRix.Tests
+{
+	[Collection( "NbsEngine" )]
+	public class BraillerTests : DisplayTest
+	{
+		/// <summary>
+		/// Focuses the control and lets the form handle the focus change.
+		/// </summary>
+		static void FocusOn( Control control )
+		{
+			control.Focus();
+			Application.DoEvents();
+		}
+
+		string LastLine()
+		{
+			return ReadLog( DisplayLog ).LastOrDefault();
+		}
+
+		[Fact]
+		public void EachBraillerShowsItsFocusedControl()
+		{
+			Attach( true );
+			using( var form = new Form() )
+			using( var controlBrailler = new ControlBrailler() )
+			using( var comboBrailler = new ComboBoxBrailler() )
+			using( var listBrailler = new ListBoxBrailler() )
+			using( var listViewBrailler = new ListViewBrailler() )
+			{
+				var button = new Button{ Text = "&Open file" };
+				var combo = new ComboBox{ Top = 30 };
+				combo.Items.AddRange( new object[]{ "red", "green" } );
+				var list = new ListBox{ Top = 60 };
+				list.Items.AddRange( new object[]{ "one", "two", "three" } );
+				var listView = new ListView{ Top = 160, View = View.Details };
+				listView.Columns.Add( "Name" );
+				listView.Columns.Add( "Size" );
+				listView.Items.Add( new ListViewItem(new[]{ "a.txt", "3" }) );
+				listView.Items.Add( new ListViewItem(new[]{ "b.txt", "5" }) );
+				form.Controls.AddRange( new Control[]{ button, combo, list, listView } );
+				controlBrailler.Init();
+				comboBrailler.Init();
+				listBrailler.Init();
+				listViewBrailler.Init();
+				controlBrailler.Add( button );
+				comboBrailler.Add( combo );
+				listBrailler.Add( list );
+				listViewBrailler.Add( listView );
+				form.Show();
+
+				FocusOn( button );
+				Assert.Equal( "write \"open file\" 1 1", LastLine() );
+
+				FocusOn( combo );
+				combo.SelectedIndex = 1;
+				Assert.Equal( "write \"green\" 1 1", LastLine() );
+
+				list.SelectedIndex = 2;
+				FocusOn( list );
+				Assert.Equal( "write \"three\" 1 1", LastLine() );
+				list.SelectedIndex = 1;
+				Assert.Equal( "write \"two\" 1 1", LastLine() );
+
+				FocusOn( listView );
+				listView.Items[1].Focused = true;
+				listView.Items[1].Selected = true;
+				Assert.Equal( "write \"b.txt, Size:5\" 1 1", LastLine() );
+			}
+		}
+
+		/// <summary>
+		/// An editor that takes keys as the system hands them to it.
+		/// </summary>
+		class KeyedEdit : SgRichEdit
+		{
+			public void Press( Keys key, char ch )
+			{
+				Message m = Message.Create( Handle, 0x100, (IntPtr)key, IntPtr.Zero ); // WM_KEYDOWN
+				WndProc( ref m );
+				if( ch != '\0' )
+				{
+					m = Message.Create( Handle, 0x102, (IntPtr)ch, IntPtr.Zero ); // WM_CHAR
+					WndProc( ref m );
+				}
+				m = Message.Create( Handle, 0x101, (IntPtr)key, IntPtr.Zero ); // WM_KEYUP
+				WndProc( ref m );
+				Application.DoEvents();
+			}
+		}
+
+		[Fact]
+		public void TextEditorBraillerShowsTheCaretLineAsYouTypeAndMove()
+		{
+			Attach( false );
+			using( var form = new Form() )
+			{
+				var editor = new KeyedEdit{ Text = "first\nsecond" };
+				form.Controls.Add( editor );
+				TextEditorBrailler.Inst.Add( editor );
+				try
+				{
+					form.Show();
+					FocusOn( editor );
+					Assert.Equal( "write \"first\" 1 1", LastLine() );
+
+					editor.Press( Keys.Down, '\0' );
+					Assert.Equal( "write \"second\" 1 1", LastLine() );
+
+					editor.Press( Keys.X, 'X' );
+					Assert.Equal( "write \"Xsecond\" 2 2", LastLine() );
+				}
+				finally
+				{
+					TextEditorBrailler.Inst.Dispose();
+				}
+			}
+		}
+
+		[Fact]
+		public void MessageBoxShowsItsTextOnTheDisplayAndSpeaksIt()
+		{
+			Environment.SetEnvironmentVariable( "AIB_SPEECH_LOG", SpeechLog );
+			Attach( false );
+			var timer = new Timer{ Interval = 200 };
+			timer.Tick += delegate
+			{
+				foreach( Form box in Application.OpenForms.Cast<Form>().ToArray() )
+					box.Close();
+			};
+			timer.Start();
+			NbsMessageBox.Show( "Saved.\r\nDone." );
+			timer.Dispose();
+
+			Assert.Equal( new[]{ "write \"Saved. Done.\" 1 1" }, ReadLog(DisplayLog) );
+			Assert.Equal( new[]{ "jaws: stop", "jaws: speak Saved.", "Done." }, ReadLog(SpeechLog) );
+		}
+	}
+}
