@@ -157,7 +157,7 @@ namespace Sgry.TelnoRix.AiBTerminal {
 		/// </summary>
 		public static void PlayAuditoryIcon( string name )
 		{
-			string path = Path.Combine( Path.GetDirectoryName(Application.ExecutablePath), name );
+			string path = Path.Combine( Path.GetDirectoryName(typeof(AppLogic).Assembly.Location), name );
 			SoundPlayer player = new SoundPlayer( path );
 			player.Load();
 			player.Play();
