@@ -181,7 +181,8 @@ namespace Sgry.TelnoRix.AiBTerminal {
 		{
 			// Ctrl+Break sends the break event here, and the key is then still passed on to the
 			// base handler.
-			if( keyData == (Keys.Control|Keys.Cancel) ) {
+			// Mono on X reports Ctrl+Break as Control+Pause.
+			if( keyData == (Keys.Control|Keys.Cancel) || keyData == (Keys.Control|Keys.Pause) ) {
 				_MI_Edit_SendCtrlBreak_Click( this, EventArgs.Empty );
 			}
 			return base.ProcessCmdKey( ref msg, keyData );

@@ -108,7 +108,7 @@ namespace Sgry.TelnoRix.AiBTerminal {
 			WriteFields( text, "BrailleConfig.", brailleConfig );
 			WriteFields( text, "DeviceConfig.", deviceConfig );
 			Directory.CreateDirectory( Path.GetDirectoryName(PreferencesFilePath) );
-			File.WriteAllText( PreferencesFilePath, text.ToString(), Encoding.UTF8 );
+			File.WriteAllText( PreferencesFilePath, text.ToString() );
 		}
 		#endregion
 

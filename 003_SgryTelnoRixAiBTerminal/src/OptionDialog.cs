@@ -56,7 +56,7 @@ namespace Sgry.TelnoRix.AiBTerminal {
 			_Check_CursorOnOutputLine.Name = "_Check_CursorOnOutputLine";
 			_Check_CursorOnOutputLine.Size = new Size( 336, 24 );
 			_Check_CursorOnOutputLine.TabIndex = 0;
-			_Check_CursorOnOutputLine.Text = "Put the &cursor on the output line after the command line";
+			_Check_CursorOnOutputLine.Text = "Put the &cursor on the output line";
 			_Button_OK.DialogResult = DialogResult.OK;
 			_Button_OK.Location = new Point( 164, 48 );
 			_Button_OK.Name = "_Button_OK";
