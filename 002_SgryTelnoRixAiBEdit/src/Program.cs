@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
@@ -25,7 +26,7 @@ namespace Sgry.TelnoRix.AiBEdit
 				if( options.ContainsKey("-column") )
 					Int32.TryParse( options["-column"], out column );
 				if( options.ContainsKey(String.Empty) )
-					path = options[String.Empty];
+					path = Path.GetFullPath( options[String.Empty] ); // AppLogic takes full paths
 			}
 
 			Application.EnableVisualStyles();
