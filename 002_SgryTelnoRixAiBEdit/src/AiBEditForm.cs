@@ -190,6 +190,10 @@ namespace Sgry.TelnoRix.AiBEdit
 				Text = _App.ActiveDocument.ToString() + " - " + AppName;
 		}
 
+		/// <summary>
+		/// Switches to the next or previous document; as one whole switch unless Ctrl+Tab
+		/// switching is going on.
+		/// </summary>
 		void SwitchDocument( bool next )
 		{
 			if( _SwitchingDocument == false )
@@ -212,8 +216,10 @@ namespace Sgry.TelnoRix.AiBEdit
 				if( 0 < _App.Documents.Count )
 				{
 					if( _SwitchingDocument == false )
+					{
 						_App.BeginSwitchingDocument();
-					_SwitchingDocument = true;
+						_SwitchingDocument = true;
+					}
 					SwitchDocument( (keyData & Keys.Shift) == 0 );
 				}
 				return true;

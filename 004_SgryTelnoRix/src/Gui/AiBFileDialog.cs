@@ -166,7 +166,7 @@ namespace Sgry.TelnoRix.Gui
 
 		void ShowFolder( string folder )
 		{
-			_Folder = Path.GetFullPath( folder );
+			_Folder = Path.GetFullPath( Path.Combine(folder, ".") ); // without a trailing separator
 			_FolderLabel.Text = _Folder;
 			_FileList.BeginUpdate();
 			_FileList.Items.Clear();
@@ -221,16 +221,37 @@ namespace Sgry.TelnoRix.Gui
 				ShowFolder( _Folder );
 		}
 
+		void FileList_PreviewKeyDown( object sender, PreviewKeyDownEventArgs e )
+		{
+			if( e.KeyCode == Keys.Return )
+				e.IsInputKey = true; // opens the item rather than pressing OK
+		}
+
+		void FileList_KeyDown( object sender, KeyEventArgs e )
+		{
+			if( e.KeyCode == Keys.Return )
+			{
+				e.Handled = true;
+				OpenListItem( sender, e );
+			}
+		}
+
 		/// <summary>
-		/// Enters the chosen folder, or accepts the typed file name when it passes ValidateFileName.
+		/// Enters the chosen folder, or accepts the chosen file.
+		/// </summary>
+		void OpenListItem( object sender, EventArgs e )
+		{
+			if( IsFolderItem(_FileList.SelectedItem) )
+				ShowFolder( Path.Combine(_Folder, _FileList.SelectedItem.ToString()) );
+			else if( _FileList.SelectedItem != null )
+				OkButton_Click( sender, e );
+		}
+
+		/// <summary>
+		/// Accepts the typed file name when it passes ValidateFileName, or enters the typed folder.
 		/// </summary>
 		void OkButton_Click( object sender, EventArgs e )
 		{
-			if( (_FileList.Focused || sender == _FileList) && IsFolderItem(_FileList.SelectedItem) )
-			{
-				ShowFolder( Path.Combine(_Folder, _FileList.SelectedItem.ToString()) );
-				return;
-			}
 			string name = _FileNameBox.Text.Trim();
 			if( name == String.Empty )
 			{
@@ -258,7 +279,9 @@ namespace Sgry.TelnoRix.Gui
 			_FileList.SetBounds( 8, 28, 464, 220 );
 			_FileList.IntegralHeight = false;
 			_FileList.SelectedIndexChanged += FileList_SelectedIndexChanged;
-			_FileList.DoubleClick += OkButton_Click;
+			_FileList.DoubleClick += OpenListItem;
+			_FileList.PreviewKeyDown += FileList_PreviewKeyDown;
+			_FileList.KeyDown += FileList_KeyDown;
 			_FileNameLabel.SetBounds( 8, 259, 96, 16 );
 			_FileNameLabel.Text = "File &name:";
 			_FileNameBox.SetBounds( 108, 256, 364, 20 );
