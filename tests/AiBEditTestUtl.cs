@@ -54,14 +54,15 @@ namespace Sgry.TelnoRix.Tests
 	}
 
 	/// <summary>
-	/// While it lives, answers each modal dialog that opens with the next answer in turn, and
-	/// keeps the texts of the message boxes. Dispose fails when an answer was not used.
+	/// While it lives, answers each modal dialog that comes on top with the next answer in turn
+	/// (a dialog is answered again when it comes back on top after another), and keeps the
+	/// texts of the message boxes. Dispose fails when an answer failed or was not used.
 	/// </summary>
 	sealed class ModalAnswerer : IDisposable
 	{
 		Timer _Timer = new Timer();
 		Queue<Action<Form>> _Answers;
-		List<Form> _Answered = new List<Form>();
+		Form _Last;
 		Exception _Error;
 		public List<string> Messages = new List<string>();
 
@@ -75,24 +76,29 @@ namespace Sgry.TelnoRix.Tests
 
 		void Timer_Tick( object sender, EventArgs e )
 		{
-			Form form = Application.OpenForms.Cast<Form>().LastOrDefault( f => f.Modal && f.Visible && !_Answered.Contains(f) );
-			if( form == null )
+			Form form = Application.OpenForms.Cast<Form>().LastOrDefault( f => f.Modal && f.Visible );
+			if( form == null || form == _Last )
 				return;
-			_Answered.Add( form );
+			_Last = form;
 			FieldInfo text = form.GetType().GetField( "msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance );
 			if( text != null )
 				Messages.Add( (string)text.GetValue(form) );
-			try
+			Action<Form> answer = (_Answers.Count == 0) ? null : _Answers.Dequeue();
+			// answered after this tick, so that a dialog the answer opens gets answered too
+			form.BeginInvoke( (MethodInvoker)delegate
 			{
-				if( _Answers.Count == 0 )
-					throw new InvalidOperationException( "Unexpected dialog: " + form.Text );
-				_Answers.Dequeue()( form );
-			}
-			catch( Exception ex )
-			{
-				_Error = _Error ?? ex;
-				form.Close();
-			}
+				try
+				{
+					if( answer == null )
+						throw new InvalidOperationException( "Unexpected dialog: " + form.Text );
+					answer( form );
+				}
+				catch( Exception ex )
+				{
+					_Error = _Error ?? ex;
+					form.Close();
+				}
+			} );
 		}
 
 		public void Dispose()
