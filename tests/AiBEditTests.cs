@@ -210,6 +210,26 @@ namespace Sgry.TelnoRix.Tests
 			Stop( app );
 		}
 
+		[Theory]
+		[InlineData( false )]
+		[InlineData( true )]
+		public void EditorsGiveLfLinesAndIndexesAcrossLineBreaks( bool azuki )
+		{
+			// the Azuki control may hold CRLF; RichEdit gets LF text
+			using( Control control = azuki ? (Control)new AzukiEdit() : new SgRichEdit() )
+			{
+				control.Text = azuki ? "ab\r\ncd\r\nef" : "ab\ncd\nef";
+				ITextEditor editor = (ITextEditor)control;
+				editor.SetCaretIndex( 2, 1 );
+				Assert.Equal( "ab\ncd\nef 7", editor.Text + " " + editor.GetCaretIndex() );
+				editor.SetSelection( 2, 4 );
+				editor.SetSelection( 4, 1 );
+				Assert.Equal( "b\nc 1", editor.SelectedText + " " + editor.GetCaretIndex() );
+				editor.Replace( "X\nY" );
+				Assert.Equal( "aX\nYd\nef 1", editor.Text + " " + editor.GetLineIndexFromCharIndex(editor.GetCaretIndex()) );
+			}
+		}
+
 		/// <summary>
 		/// Presses Tab the times given with Ctrl (and Shift) held, then releases Ctrl.
 		/// </summary>

@@ -158,7 +158,7 @@ namespace Sgry.TelnoRix.Gui
 		public void GetSelection( out int begin, out int end )
 		{
 			begin = ToLfIndex( SelectionStart );
-			end = ToLfIndex( SelectionStart + SelectionLength );
+			end = begin + ((ITextEditor)this).SelectedText.Length; // Mono's SelectionLength miscounts line breaks
 		}
 
 		public void SetSelection( int anchor, int caret )
@@ -166,6 +166,7 @@ namespace Sgry.TelnoRix.Gui
 			_Anchor = anchor;
 			_Caret = caret;
 			int begin = ToNativeIndex( Math.Min(anchor, caret) );
+			Select( begin, 0 ); // else Mono may keep a wrong end over a line break
 			Select( begin, ToNativeIndex(Math.Max(anchor, caret)) - begin );
 		}
 		#endregion

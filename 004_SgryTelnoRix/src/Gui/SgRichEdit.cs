@@ -113,13 +113,14 @@ namespace Sgry.TelnoRix.Gui
 		public void GetSelection( out int begin, out int end )
 		{
 			begin = SelectionStart;
-			end = begin + SelectionLength;
+			end = begin + SelectedText.Length; // Mono's SelectionLength counts a line break as two
 		}
 
 		public void SetSelection( int anchor, int caret )
 		{
 			_Anchor = anchor;
 			_Caret = caret;
+			Select( Math.Min(anchor, caret), 0 ); // else Mono may keep a wrong end over a line break
 			Select( Math.Min(anchor, caret), Math.Abs(caret - anchor) );
 		}
 		#endregion
