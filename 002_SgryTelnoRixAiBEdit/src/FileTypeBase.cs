@@ -74,7 +74,7 @@ namespace Sgry.TelnoRix.AiBEdit
 				for( ; scanned < def.Index; scanned++ )
 					if( text[scanned] == '\n' )
 						lineNumber++;
-				items.Add( string.Format( "{0}: {1}", lineNumber, def.Value.Trim() ) );
+				items.Add( string.Format( "{0}: {1}", lineNumber, def.Value.Trim().TrimEnd( '{', ' ', '\t' ) ) );
 			}
 
 			using( var dlg = new OutlineDialog(items.ToArray(), selectedIndex) )
