@@ -32,16 +32,22 @@ namespace Sgry.Azuki.WinForms
 			set{ _TabWidth = Math.Max( 1, value ); }
 		}
 
-		protected override void OnKeyPress( KeyPressEventArgs e )
+		// The tab is taken on its key-down: Mono's TextBox inserts it there, before the KeyPress.
+		protected override void OnKeyDown( KeyEventArgs e )
 		{
-			if( e.KeyChar == '\t' && ConvertsTabToSpaces && ReadOnly == false )
+			if( e.KeyData == Keys.Tab && ConvertsTabToSpaces && ReadOnly == false )
 			{
 				int lineHead = (SelectionStart == 0) ? 0 : Text.LastIndexOf( '\n', SelectionStart - 1 ) + 1;
 				int column = SelectionStart - lineHead;
 				SelectedText = new string( ' ', _TabWidth - column % _TabWidth );
-				e.Handled = true;
+				e.Handled = e.SuppressKeyPress = true;
 			}
-			else if( e.KeyChar == '\x3000' && ConvertsFullWidthSpaceToSpace && ReadOnly == false )
+			base.OnKeyDown( e );
+		}
+
+		protected override void OnKeyPress( KeyPressEventArgs e )
+		{
+			if( e.KeyChar == '\x3000' && ConvertsFullWidthSpaceToSpace && ReadOnly == false )
 			{
 				SelectedText = " ";
 				e.Handled = true;

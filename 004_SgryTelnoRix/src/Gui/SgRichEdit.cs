@@ -17,6 +17,7 @@ namespace Sgry.TelnoRix.Gui
 
 		public SgRichEdit()
 		{
+			AcceptsTab = true;
 			DetectUrls = false;
 			HideSelection = false;
 			WordWrap = false;
