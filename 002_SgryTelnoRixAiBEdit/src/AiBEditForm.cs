@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using Sgry.TelnoRix.AT;
 using Sgry.TelnoRix.Gui;
 
 namespace Sgry.TelnoRix.AiBEdit
@@ -161,7 +162,10 @@ namespace Sgry.TelnoRix.AiBEdit
 			if( UsingBraille )
 				app.EndUsingBraille();
 			else
+			{
 				app.BeginUsingBraille();
+				TextEditorBrailler.Inst.UpdateDisplay(); // the caret line, as on activation
+			}
 		}
 		#endregion
 
