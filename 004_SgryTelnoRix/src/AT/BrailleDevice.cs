@@ -46,10 +46,5 @@ namespace Sgry.TelnoRix.AT
 		{
 			get{ return _ID; }
 		}
-
-		public override string ToString()
-		{
-			return (this == None) ? "None" : "Device " + _ID;
-		}
 	}
 }
