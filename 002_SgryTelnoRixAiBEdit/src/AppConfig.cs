@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using Sgry.TelnoRix.AT;
 using Sgry.TelnoRix.Gui;
@@ -156,11 +154,11 @@ namespace Sgry.TelnoRix.AiBEdit
 				UsingBraille = flag;
 			if( values.TryGetValue("FindCondition.Pattern", out str) )
 				FindCondition.Pattern = str;
-			ReadFields( values, "AzukiOption", AzukiOption );
-			ReadFields( values, "DeviceConfig", DeviceConfig );
-			ReadFields( values, "BrailleConfig", BrailleConfig );
+			ConfigFields.Read( values, "AzukiOption", AzukiOption );
+			ConfigFields.Read( values, "DeviceConfig", DeviceConfig );
+			ConfigFields.Read( values, "BrailleConfig", BrailleConfig );
 			foreach( FileFormat format in Enum.GetValues(typeof(FileFormat)) )
-				BrlCvtParams[format] = (BrlCvtParam)ReadFields( values, "BrlCvtParams." + format, BrlCvtParams[format] );
+				BrlCvtParams[format] = (BrlCvtParam)ConfigFields.Read( values, "BrlCvtParams." + format, BrlCvtParams[format] );
 		}
 
 		public static void SaveConfig()
@@ -175,11 +173,11 @@ namespace Sgry.TelnoRix.AiBEdit
 				writer.WriteLine( "AutoIndentMode=" + AutoIndentMode );
 				writer.WriteLine( "UsingBraille=" + UsingBraille );
 				writer.WriteLine( "FindCondition.Pattern=" + Escape(FindCondition.Pattern) );
-				WriteFields( writer, "AzukiOption", AzukiOption );
-				WriteFields( writer, "DeviceConfig", DeviceConfig );
-				WriteFields( writer, "BrailleConfig", BrailleConfig );
+				ConfigFields.Write( writer, "AzukiOption", AzukiOption );
+				ConfigFields.Write( writer, "DeviceConfig", DeviceConfig );
+				ConfigFields.Write( writer, "BrailleConfig", BrailleConfig );
 				foreach( KeyValuePair<FileFormat, BrlCvtParam> pair in BrlCvtParams )
-					WriteFields( writer, "BrlCvtParams." + pair.Key, pair.Value );
+					ConfigFields.Write( writer, "BrlCvtParams." + pair.Key, pair.Value );
 				foreach( MruEntry entry in _Mru )
 				{
 					writer.WriteLine( "Mru={0}|{1}|{2}|{3}|{4}", entry.CodePage, entry.WithBom,
@@ -279,48 +277,6 @@ namespace Sgry.TelnoRix.AiBEdit
 			if( parts.Length != 2 || !Int32.TryParse(parts[0], out numbers[0]) || !Int32.TryParse(parts[1], out numbers[1]) )
 				return null;
 			return numbers;
-		}
-
-		/// <summary>
-		/// Writes each public field of a settings object as "PREFIX.FIELD=value".
-		/// </summary>
-		static void WriteFields( TextWriter writer, string prefix, object obj )
-		{
-			foreach( FieldInfo field in obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance) )
-			{
-				object value = field.GetValue( obj );
-				if( value is BrailleDevice )
-					value = ((BrailleDevice)value).ID;
-				writer.WriteLine( "{0}.{1}={2}", prefix, field.Name, Convert.ToString(value, CultureInfo.InvariantCulture) );
-			}
-		}
-
-		/// <summary>
-		/// Sets the public fields of a settings object from "PREFIX.FIELD" values and returns it
-		/// (boxed, for a structure).
-		/// </summary>
-		static object ReadFields( Dictionary<string, string> values, string prefix, object obj )
-		{
-			foreach( FieldInfo field in obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance) )
-			{
-				string str;
-				if( values.TryGetValue(prefix + "." + field.Name, out str) == false )
-					continue;
-				try
-				{
-					if( field.FieldType == typeof(BrailleDevice) )
-						field.SetValue( obj, BrailleDevice.FromID(Int32.Parse(str)) );
-					else if( field.FieldType.IsEnum )
-						field.SetValue( obj, Enum.Parse(field.FieldType, str) );
-					else
-						field.SetValue( obj, Convert.ChangeType(str, field.FieldType, CultureInfo.InvariantCulture) );
-				}
-				catch( FormatException )
-				{} // keeps the default
-				catch( ArgumentException )
-				{} // keeps the default
-			}
-			return obj;
 		}
 		#endregion
 	}

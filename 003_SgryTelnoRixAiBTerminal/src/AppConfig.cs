@@ -2,7 +2,6 @@ namespace Sgry.TelnoRix.AiBTerminal {
 	using System;
 	using System.Collections.Generic;
 	using System.IO;
-	using System.Reflection;
 	using System.Text;
 	using Sgry.TelnoRix.AT;
 
@@ -92,9 +91,9 @@ namespace Sgry.TelnoRix.AiBTerminal {
 			_CursorOnOutputLine = (GetValue(values, "CursorOnOutputLine") == "True");
 			form.UsingBraille = (GetValue(values, "UsingBraille") == "True");
 			brailleConfig = new BrailleConfig();
-			ReadFields( values, "BrailleConfig.", brailleConfig );
+			ConfigFields.Read( values, "BrailleConfig", brailleConfig );
 			deviceConfig = new DeviceConfig();
-			ReadFields( values, "DeviceConfig.", deviceConfig );
+			ConfigFields.Read( values, "DeviceConfig", deviceConfig );
 		}
 
 		/// <summary>
@@ -102,11 +101,11 @@ namespace Sgry.TelnoRix.AiBTerminal {
 		/// </summary>
 		public void SavePreferences( bool usingBraille, BrailleConfig brailleConfig, DeviceConfig deviceConfig )
 		{
-			StringBuilder text = new StringBuilder();
-			text.AppendLine( "CursorOnOutputLine=" + _CursorOnOutputLine );
-			text.AppendLine( "UsingBraille=" + usingBraille );
-			WriteFields( text, "BrailleConfig.", brailleConfig );
-			WriteFields( text, "DeviceConfig.", deviceConfig );
+			StringWriter text = new StringWriter();
+			text.WriteLine( "CursorOnOutputLine=" + _CursorOnOutputLine );
+			text.WriteLine( "UsingBraille=" + usingBraille );
+			ConfigFields.Write( text, "BrailleConfig", brailleConfig );
+			ConfigFields.Write( text, "DeviceConfig", deviceConfig );
 			Directory.CreateDirectory( Path.GetDirectoryName(PreferencesFilePath) );
 			File.WriteAllText( PreferencesFilePath, text.ToString() );
 		}
@@ -127,43 +126,6 @@ namespace Sgry.TelnoRix.AiBTerminal {
 			string value;
 			values.TryGetValue( key, out value );
 			return value;
-		}
-
-		/// <summary>
-		/// Writes each public field of the config as "prefix+name=value" (a device as its ID).
-		/// </summary>
-		static void WriteFields( StringBuilder text, string prefix, object config )
-		{
-			foreach( FieldInfo field in config.GetType().GetFields() ) {
-				object value = field.GetValue( config );
-				if( value is BrailleDevice ) {
-					value = ((BrailleDevice)value).ID;
-				}
-				text.AppendLine( prefix + field.Name + "=" + value );
-			}
-		}
-
-		/// <summary>
-		/// Sets each public field of the config that has a readable value; others keep theirs.
-		/// </summary>
-		static void ReadFields( Dictionary<string, string> values, string prefix, object config )
-		{
-			foreach( FieldInfo field in config.GetType().GetFields() ) {
-				string value = GetValue( values, prefix + field.Name );
-				try {
-					if( value == null ) {
-						continue;
-					} else if( field.FieldType == typeof(BrailleDevice) ) {
-						field.SetValue( config, BrailleDevice.FromID(int.Parse(value)) );
-					} else if( field.FieldType.IsEnum ) {
-						field.SetValue( config, Enum.Parse(field.FieldType, value) );
-					} else {
-						field.SetValue( config, Convert.ChangeType(value, field.FieldType) );
-					}
-				} catch( FormatException ) {
-				} catch( ArgumentException ) {
-				}
-			}
 		}
 		#endregion
 	}
