@@ -26,7 +26,7 @@ namespace Sgry.TelnoRix.Gui
 		#region Text
 		string ITextEditor.Text
 		{
-			get{ return base.Text.Replace( "\r\n", "\n" ); }
+			get{ return LfText; }
 			set{ base.Text = value.Replace( "\n", Environment.NewLine ); }
 		}
 
