@@ -19,7 +19,7 @@ namespace Sgry.TelnoRix.AiBEdit
 		/// Lists the definitions in the text, starting on the one at or before the caret, and
 		/// lets the user choose one.
 		/// </summary>
-		/// <returns>The character index of the chosen definition's line; 0 or less when cancelled.</returns>
+		/// <returns>The character index of the chosen definition's line; -1 when there is none or it is cancelled.</returns>
 		int ShowOutline( IWin32Window owner, string text, int caretIndex );
 	}
 }
