@@ -1,13 +1,16 @@
-// Stand-in for the editor component that the suite imports as Sgry.Azuki (another maker's library,
-// not part of this suite and not fetched here). It declares only the control that AzukiEdit builds on: a plain multi-line
-// TextBox with the options that AiBEdit sets. Tab-to-spaces and full-width-space conversion act
-// on typed text; line numbers and the current-line highlight are drawing, which this stand-in
-// does not do.
+// Stand-in for the editor component that the suite imports as Sgry.Azuki (another maker's
+// library, not part of this suite and not fetched here). It declares only the control that
+// AzukiEdit builds on: a plain multi-line TextBox with the options that AiBEdit sets. Tab-to-spaces
+// and full-width-space conversion act on typed text; line numbers and the current-line highlight
+// are drawing, which this stand-in does not do.
 using System;
 using System.Windows.Forms;
 
 namespace Sgry.Azuki.WinForms
 {
+	/// <summary>
+	/// The editor control: a multi-line TextBox with the component's editing options.
+	/// </summary>
 	public class AzukiControl : TextBox
 	{
 		int _TabWidth = 8;
