@@ -33,10 +33,12 @@ namespace Sgry.TelnoRix.AiBEdit
 			set{ _EncodingCombo.SelectedIndex = (value == null) ? 0 : Array.FindIndex( Encodings, e => e.CodePage == value.CodePage ) + 1; }
 		}
 
+		/// <summary>
+		/// Gets whether to write a BOM on save, as chosen.
+		/// </summary>
 		public bool WithBom
 		{
 			get{ return _BomCheck.Checked; }
-			set{ _BomCheck.Checked = value; }
 		}
 
 		protected override void SetupCustomPanel()
