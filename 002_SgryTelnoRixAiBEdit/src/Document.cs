@@ -133,7 +133,7 @@ namespace Sgry.TelnoRix.AiBEdit
 		/// <summary>
 		/// Reads a file into the document.
 		/// </summary>
-		/// <param name="encoding">The encoding, or null to detect it with the BOM.</param>
+		/// <param name="encoding">The encoding, or null to detect it (see TextFile.Read).</param>
 		/// <param name="withBom">Whether to write a BOM on save when the file has none (with a given encoding).</param>
 		public void Open( string path, Encoding encoding, bool withBom )
 		{
