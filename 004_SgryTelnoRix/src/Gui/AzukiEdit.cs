@@ -110,22 +110,7 @@ namespace Sgry.TelnoRix.Gui
 
 		protected override void OnKeyDown( KeyEventArgs e )
 		{
-			if( e.KeyCode == Keys.Return && e.Modifiers == Keys.None
-			 && ReadOnly == false && _AutoIndentMode != AutoIndentMode.None )
-			{
-				string indent = LineUtl.GetNewLineIndent( LfText, GetCaretIndex(), _AutoIndentMode );
-				Replace( "\n" + indent );
-				e.Handled = e.SuppressKeyPress = true;
-			}
-			else if( e.KeyCode == Keys.Home && _UseSmartHome && (e.Modifiers & ~Keys.Shift) == Keys.None )
-			{
-				int newCaret = LineUtl.GetSmartHomeIndex( LfText, GetCaretIndex() );
-				int begin, end;
-				GetSelection( out begin, out end );
-				int anchor = (GetCaretIndex() == begin) ? end : begin;
-				SetSelection( e.Shift ? anchor : newCaret, newCaret );
-				e.Handled = e.SuppressKeyPress = true;
-			}
+			LineUtl.HandleEditingKey( this, e, ReadOnly ? AutoIndentMode.None : _AutoIndentMode, _UseSmartHome );
 			base.OnKeyDown( e );
 		}
 		#endregion
@@ -135,11 +120,7 @@ namespace Sgry.TelnoRix.Gui
 		{
 			int begin, end;
 			GetSelection( out begin, out end );
-			if( begin == end )
-				return begin;
-			if( Math.Min(_Anchor, _Caret) == begin && Math.Max(_Anchor, _Caret) == end )
-				return _Caret;
-			return end;
+			return LineUtl.GetCaretIndex( begin, end, _Anchor, _Caret );
 		}
 
 		public void GetCaretIndex( out int lineIndex, out int columnIndex )

@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 
 namespace Sgry.TelnoRix.Gui
 {
@@ -146,6 +147,45 @@ namespace Sgry.TelnoRix.Gui
 			while( firstChar < text.Length && (text[firstChar] == ' ' || text[firstChar] == '\t') )
 				firstChar++;
 			return (caretIndex == firstChar) ? head : firstChar;
+		}
+
+		/// <summary>
+		/// Handles Enter with auto-indent and Home with smart Home on an editor; returns whether
+		/// the key was handled (and so suppressed).
+		/// </summary>
+		public static bool HandleEditingKey( ITextEditor editor, KeyEventArgs e, AutoIndentMode autoIndentMode, bool useSmartHome )
+		{
+			int begin, end;
+			if( e.KeyCode == Keys.Return && e.Modifiers == Keys.None && autoIndentMode != AutoIndentMode.None )
+			{
+				editor.GetSelection( out begin, out end );
+				editor.Replace( "\n" + GetNewLineIndent(editor.Text, begin, autoIndentMode) );
+			}
+			else if( e.KeyCode == Keys.Home && useSmartHome && (e.Modifiers & ~Keys.Shift) == Keys.None )
+			{
+				editor.GetSelection( out begin, out end );
+				int caret = editor.GetCaretIndex();
+				int newCaret = GetSmartHomeIndex( editor.Text, caret );
+				int anchor = (caret == begin) ? end : begin;
+				editor.SetSelection( e.Shift ? anchor : newCaret, newCaret );
+			}
+			else
+			{
+				return false;
+			}
+			e.Handled = e.SuppressKeyPress = true;
+			return true;
+		}
+
+		/// <summary>
+		/// Gets the caret of a selection: the end of the selection last set (anchor, caret) when
+		/// the selection is still that one, else the selection's end.
+		/// </summary>
+		public static int GetCaretIndex( int begin, int end, int anchor, int caret )
+		{
+			if( begin != end && Math.Min(anchor, caret) == begin && Math.Max(anchor, caret) == end )
+				return caret;
+			return end;
 		}
 	}
 }

@@ -60,42 +60,17 @@ namespace Sgry.TelnoRix.Gui
 
 		protected override void OnKeyDown( KeyEventArgs e )
 		{
-			if( e.KeyCode == Keys.Return && e.Modifiers == Keys.None
-			 && ReadOnly == false && Multiline && _AutoIndentMode != AutoIndentMode.None )
-			{
-				string indent = LineUtl.GetNewLineIndent( Text, SelectionStart, _AutoIndentMode );
-				Replace( "\n" + indent );
-				e.Handled = e.SuppressKeyPress = true;
-			}
-			else if( e.KeyCode == Keys.Home && _UseSmartHome && (e.Modifiers & ~Keys.Shift) == Keys.None )
-			{
-				int newCaret = LineUtl.GetSmartHomeIndex( Text, GetCaretIndex() );
-				int anchor;
-				GetSelectionAnchor( out anchor );
-				SetSelection( e.Shift ? anchor : newCaret, newCaret );
-				e.Handled = e.SuppressKeyPress = true;
-			}
+			LineUtl.HandleEditingKey( this, e, (ReadOnly || Multiline == false) ? AutoIndentMode.None : _AutoIndentMode, _UseSmartHome );
 			base.OnKeyDown( e );
 		}
 		#endregion
 
 		#region Caret and selection
-		void GetSelectionAnchor( out int anchor )
-		{
-			int begin, end;
-			GetSelection( out begin, out end );
-			anchor = (GetCaretIndex() == begin) ? end : begin;
-		}
-
 		public int GetCaretIndex()
 		{
 			int begin, end;
 			GetSelection( out begin, out end );
-			if( begin == end )
-				return begin;
-			if( Math.Min(_Anchor, _Caret) == begin && Math.Max(_Anchor, _Caret) == end )
-				return _Caret;
-			return end;
+			return LineUtl.GetCaretIndex( begin, end, _Anchor, _Caret );
 		}
 
 		public void GetCaretIndex( out int lineIndex, out int columnIndex )
