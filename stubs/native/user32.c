@@ -4,10 +4,13 @@
  * not Windows, and Mono's Windows Forms need none of it. Each answers as Windows does when nothing
  * happens: message result 0, no parent, no caret, no key down, no beep.
  *
- * Only window classes and windows are kept: RegisterClassW remembers a class name (registered
- * again, the class keeps its atom, so a new NbsEngine after Dispose gets its sink; Windows would
- * refuse), CreateWindowEx gives a distinct handle for a registered class (0 for an unknown one) and
- * DestroyWindow frees it. No message reaches these windows.
+ * Only window classes and windows are kept: RegisterClassW remembers a class name and its window
+ * procedure (registered again, the class keeps its atom and takes the new procedure, so a new
+ * NbsEngine after Dispose gets its sink; Windows would refuse), CreateWindowEx gives a distinct
+ * handle for a registered class (0 for an unknown one) and DestroyWindow frees it. SendMessageW to
+ * one of these windows calls its class's procedure at once and returns its result, as Windows does
+ * for a window of the calling thread (this is how the driver stand-in, PinCtrl.c, sends the braille
+ * display's keys); any other window answers 0.
  */
 #include <stdint.h>
 #include <string.h>
@@ -15,10 +18,12 @@
 
 #define MAX_CLASSES 16
 
+typedef intptr_t (*WNDPROC)( void* hWnd, int msg, intptr_t wParam, intptr_t lParam );
+
 typedef struct
 {
 	unsigned int style;
-	void* wndProc;
+	WNDPROC wndProc;
 	int classExtra;
 	int windowExtra;
 	void* instance;
@@ -36,6 +41,7 @@ typedef struct Window
 } Window;
 
 static char* _ClassNames[MAX_CLASSES];
+static WNDPROC _ClassProcs[MAX_CLASSES];
 static int _ClassCount;
 static Window* _Windows;
 
@@ -55,12 +61,15 @@ unsigned short RegisterClassW( const WNDCLASSW* wndClass )
 {
 	char* name = Utf16ToUtf8( wndClass->className );
 	int index = FindClass( name );
+	if( 0 <= index )
+		_ClassProcs[index] = wndClass->wndProc;
 	if( 0 <= index || name == NULL || _ClassCount == MAX_CLASSES )
 	{
 		free( name );
 		return (0 <= index) ? (unsigned short)(0xC000 + index) : 0;
 	}
 	_ClassNames[_ClassCount] = name;
+	_ClassProcs[_ClassCount] = wndClass->wndProc;
 	return (unsigned short)(0xC000 + _ClassCount++);
 }
 
@@ -95,7 +104,17 @@ int DestroyWindow( void* hWnd )
 	return 0;
 }
 
-intptr_t SendMessageW( void* hWnd, int msg, intptr_t wParam, intptr_t lParam ) { return 0; }
+intptr_t SendMessageW( void* hWnd, int msg, intptr_t wParam, intptr_t lParam )
+{
+	Window* window;
+	for( window = _Windows; window != NULL; window = window->next )
+	{
+		if( window == hWnd )
+			return _ClassProcs[window->classIndex]( hWnd, msg, wParam, lParam );
+	}
+	return 0;
+}
+
 short GetKeyState( int keyCode ) { return 0; }
 void keybd_event( unsigned char vk, unsigned char scanCode, unsigned int flags, void* extraInfo ) {}
 int MessageBeep( unsigned int type ) { return 0; }
