@@ -189,6 +189,37 @@ namespace Sgry.TelnoRix.Tests
 			Stop( app );
 		}
 
+		static string Caret( ITextEditor editor )
+		{
+			int line, column;
+			editor.GetCaretIndex( out line, out column );
+			return line + " " + column;
+		}
+
+		[Fact]
+		public void DisplayKeysMoveTheCaretToTheTouchedCharacterAndToTheNextAndPreviousLines()
+		{
+			UseNewConfigFolder();
+			string keys = Path.Combine( Dir, "keys.txt" );
+			Environment.SetEnvironmentVariable( "PINCTRL_KEYS", keys );
+			File.WriteAllText( keys, "touch 3\n" );
+			AppLogic app = StartApp( 0, 0, NewFile("a.txt", "abcdef\r\nsecond") );
+			ITextEditor editor = app.ActiveDocument.Editor;
+			AppConfig.DeviceConfig.Device = BrailleDevice.FromID( 1 );
+			Click( app, "Braille", "Use Braille" ); // the line is written, then the key is sent
+			Assert.Equal( new[]{ "write \"abcdef\" 1 1", "key touch 3", "write \"abcdef\" 4 4" }, Take(DisplayLog) );
+			Assert.Equal( "0 3", Caret(editor) );
+			File.AppendAllText( keys, "next\n" );
+			NbsEngine.Instance.UpdateDisplay();
+			Assert.Equal( "write \"second\" 1 1", Take(DisplayLog).Last() );
+			Assert.Equal( "1 0", Caret(editor) );
+			File.AppendAllText( keys, "prev\n" );
+			NbsEngine.Instance.UpdateDisplay();
+			Assert.Equal( "write \"abcdef\" 7 7", Take(DisplayLog).Last() );
+			Assert.Equal( "0 6", Caret(editor) );
+			Stop( app );
+		}
+
 		[Fact]
 		public void DeviceSettingsReattachWithTheCellCountAndBrailleSettingsReachTheDriver()
 		{

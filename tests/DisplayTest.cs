@@ -57,6 +57,7 @@ namespace Sgry.TelnoRix.Tests
 			NbsEngine.Dispose();
 			Environment.SetEnvironmentVariable( "PINCTRL_LOG", null );
 			Environment.SetEnvironmentVariable( "AIB_SPEECH_LOG", null );
+			Environment.SetEnvironmentVariable( "PINCTRL_KEYS", null );
 			Directory.Delete( Dir, true );
 		}
 	}
