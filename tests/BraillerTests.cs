@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Sgry.TelnoRix.AT;
 using Sgry.TelnoRix.Gui;
@@ -120,6 +121,29 @@ namespace Sgry.TelnoRix.Tests
 				{
 					TextEditorBrailler.Inst.Dispose();
 				}
+			}
+		}
+
+		[Fact]
+		public void TextBoxBraillerShowsADialogBoxAsYouTypeAndMove()
+		{
+			Attach( true );
+			using( var form = new DeviceConfigForm(new DeviceConfig()) )
+			{
+				form.Show();
+				var box = (TextBox)form.Controls["_CellCountEdit"];
+				MethodInfo wndProc = typeof( Control ).GetMethod( "WndProc", BindingFlags.NonPublic | BindingFlags.Instance );
+				Action<int, int> send = (msg, code) => wndProc.Invoke( box, new object[]{ Message.Create(box.Handle, msg, (IntPtr)code, IntPtr.Zero) } );
+				FocusOn( box );
+				foreach( Keys key in new[]{ Keys.End, Keys.Back, Keys.D4, Keys.Left } )
+				{
+					send( 0x100, (int)key ); // WM_KEYDOWN
+					send( 0x102, (key == Keys.D4) ? '4' : (key == Keys.Back) ? '\b' : 0 ); // WM_CHAR
+					send( 0x101, (int)key ); // WM_KEYUP
+				}
+				// the device box, focused first, then the cell count box
+				Assert.Equal( new[]{ "write \"0\" 1 1", "write \"32\" 1 1", "write \"32\" 3 3",
+					"write \"3\" 2 2", "write \"34\" 3 3", "write \"34\" 2 2" }, ReadLog(DisplayLog) );
 			}
 		}
 

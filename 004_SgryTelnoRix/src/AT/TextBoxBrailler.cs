@@ -8,7 +8,7 @@ namespace Sgry.TelnoRix.AT
 	public class TextBoxBrailler : ControlBraillerBase<TextBox>
 	{
 		#region Fields
-			static EditUtl NativeApi = new EditUtl();
+			static EditUtl NativeApi = new TextBoxEditUtl();
 		#endregion
 
 		#region Event handlers
