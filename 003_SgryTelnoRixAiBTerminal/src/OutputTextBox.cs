@@ -1,5 +1,6 @@
 namespace Sgry.TelnoRix.AiBTerminal {
 	using System;
+	using Sgry.TelnoRix.AT;
 	using Sgry.TelnoRix.Gui;
 
 	/// <summary>
@@ -9,6 +10,15 @@ namespace Sgry.TelnoRix.AiBTerminal {
 		public OutputTextBox()
 		{
 			ReadOnly = true;
+		}
+
+		/// <summary>
+		/// The display follows the caret also where code moves it, as when output is appended.
+		/// </summary>
+		protected override void OnSelectionChanged( EventArgs e )
+		{
+			base.OnSelectionChanged( e );
+			TextEditorBrailler.Inst.UpdateDisplay();
 		}
 	}
 }
