@@ -25,6 +25,7 @@ namespace Sgry.TelnoRix.AiBTerminal {
 
 			Application.EnableVisualStyles();
 			Application.Run( new AiBTerminalForm(shellName, shellArgs, shellWorkDir, closeOnExit) );
+			Sgry.TelnoRix.AT.NbsEngine.Dispose(); // detaches the display, as AiBEdit does at its end
 		}
 	}
 }
