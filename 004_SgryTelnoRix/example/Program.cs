@@ -11,15 +11,24 @@ namespace Sgry.TelnoRix.Compilation
 	/// Example program of the Compilation part: compiles in the current folder with csc or javac
 	/// and lists the errors.
 	/// </summary>
-	/// <remarks>Usage: Compile.exe csc|javac [compiler arguments...]</remarks>
+	/// <remarks>Usage: Compile.exe [--device=N] csc|javac [compiler arguments...]</remarks>
 	static class Program
 	{
 		[STAThread]
 		static int Main( string[] args )
 		{
+			// the braille display of the given device, as AiBEdit's start uses it from its settings
+			if( 0 < args.Length && args[0].StartsWith("--device=") )
+			{
+				NbsEngine.Instance.DeviceConfig = new DeviceConfig();
+				NbsEngine.Instance.DeviceConfig.Device = BrailleDevice.FromID( int.Parse(args[0].Substring(9)) );
+				NbsEngine.Instance.AttachToServer();
+				NbsEngine.Instance.Lock();
+				args = args.Skip( 1 ).ToArray();
+			}
 			if( args.Length == 0 || (args[0] != "csc" && args[0] != "javac") )
 			{
-				Console.Error.WriteLine( "usage: Compile.exe csc|javac [compiler arguments...]" );
+				Console.Error.WriteLine( "usage: Compile.exe [--device=N] csc|javac [compiler arguments...]" );
 				return 2;
 			}
 
