@@ -55,6 +55,10 @@ namespace Sgry.TelnoRix.Compilation
 
 		void Form_Shown( object sender, EventArgs e )
 		{
+			// Windows activates the form before Shown; where it is not active yet (Mono), the title
+			// is shown and spoken here, as on activation.
+			if( ActiveForm != this )
+				Form_Activated( sender, e );
 			// Refresh paints the label before Compile blocks the UI thread, which would otherwise
 			// leave the window blank.
 			this.Refresh();
