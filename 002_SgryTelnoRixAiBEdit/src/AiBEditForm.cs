@@ -28,17 +28,17 @@ namespace Sgry.TelnoRix.AiBEdit
 			_App = app;
 			Menu = new MainMenu();
 			MyMenuItem menu = AddMenu( "&File" );
-			AddItem( menu, "&New", Shortcut.CtrlN, a => a.CreateUntitledDocument() );
-			AddItem( menu, "&Open...", Shortcut.CtrlO, a => a.OpenDocument() );
-			_ReloadMenuItem = AddItem( menu, "&Reload", Shortcut.F5, a => a.ReloadDocument(a.ActiveDocument), _DocumentMenuItems );
-			AddItem( menu, "&Save", Shortcut.CtrlS, a => a.SaveDocument(a.ActiveDocument), _DocumentMenuItems );
-			AddItem( menu, "Save &As...", Shortcut.CtrlShiftS, a => a.SaveDocumentAs(), _DocumentMenuItems );
-			AddItem( menu, "&Export...", Shortcut.CtrlE, a => a.ExportDocument(), _DocumentMenuItems );
-			AddItem( menu, "&Close", Shortcut.CtrlW, a => a.CloseDocument(), _DocumentMenuItems );
+			AddItem( menu, "&New", Shortcut.CtrlN, delegate( AppLogic a ) { a.CreateUntitledDocument(); } );
+			AddItem( menu, "&Open...", Shortcut.CtrlO, delegate( AppLogic a ) { a.OpenDocument(); } );
+			_ReloadMenuItem = AddItem( menu, "&Reload", Shortcut.F5, delegate( AppLogic a ) { a.ReloadDocument(a.ActiveDocument); }, _DocumentMenuItems );
+			AddItem( menu, "&Save", Shortcut.CtrlS, delegate( AppLogic a ) { a.SaveDocument(a.ActiveDocument); }, _DocumentMenuItems );
+			AddItem( menu, "Save &As...", Shortcut.CtrlShiftS, delegate( AppLogic a ) { a.SaveDocumentAs(); }, _DocumentMenuItems );
+			AddItem( menu, "&Export...", Shortcut.CtrlE, delegate( AppLogic a ) { a.ExportDocument(); }, _DocumentMenuItems );
+			AddItem( menu, "&Close", Shortcut.CtrlW, delegate( AppLogic a ) { a.CloseDocument(); }, _DocumentMenuItems );
 			AddItem( menu, "-", Shortcut.None, null );
 			_MruMenu = AddItem( menu, "Recent &Files", Shortcut.None, null );
 			AddItem( menu, "-", Shortcut.None, null );
-			AddItem( menu, "E&xit", Shortcut.None, a => Close() );
+			AddItem( menu, "E&xit", Shortcut.None, delegate( AppLogic a ) { Close(); } );
 
 			menu = AddMenu( "&Edit" );
 			AddItem( menu, "&Find...", Shortcut.CtrlF, Actions.Find, _DocumentMenuItems );
@@ -56,19 +56,19 @@ namespace Sgry.TelnoRix.AiBEdit
 			_DocumentMenuItems.Add( _EditModeMenu );
 
 			_WindowMenu = AddMenu( "&Window" );
-			AddItem( _WindowMenu, "&Next Document", Shortcut.CtrlF6, a => SwitchDocument(true), _SwitchMenuItems );
-			AddItem( _WindowMenu, "&Previous Document", Shortcut.CtrlShiftF6, a => SwitchDocument(false), _SwitchMenuItems );
+			AddItem( _WindowMenu, "&Next Document", Shortcut.CtrlF6, delegate( AppLogic a ) { SwitchDocument(true); }, _SwitchMenuItems );
+			AddItem( _WindowMenu, "&Previous Document", Shortcut.CtrlShiftF6, delegate( AppLogic a ) { SwitchDocument(false); }, _SwitchMenuItems );
 			AddItem( _WindowMenu, "&Document List...", Shortcut.CtrlShiftD, Actions.ShowDocumentList, _SwitchMenuItems );
 			AddItem( _WindowMenu, "-", Shortcut.None, null );
 
 			menu = AddMenu( "&Tools" );
-			AddItem( menu, "&Options...", Shortcut.None, a => a.ShowOptionDialog() );
+			AddItem( menu, "&Options...", Shortcut.None, delegate( AppLogic a ) { a.ShowOptionDialog(); } );
 			AddItem( menu, "Start AiB &Terminal", Shortcut.CtrlShiftT, Actions.LaunchAiBTerminal );
 
 			menu = AddMenu( "&Braille" );
 			_BrailleMenuItem = AddItem( menu, "&Use Braille Display", Shortcut.None, ToggleBraille );
-			AddItem( menu, "&Device Settings...", Shortcut.None, a => a.ConfigureBrailleDevice() );
-			AddItem( menu, "&Braille Settings...", Shortcut.None, a => a.ConfigureBrailleSystem() );
+			AddItem( menu, "&Device Settings...", Shortcut.None, delegate( AppLogic a ) { a.ConfigureBrailleDevice(); } );
+			AddItem( menu, "&Braille Settings...", Shortcut.None, delegate( AppLogic a ) { a.ConfigureBrailleSystem(); } );
 			UsingBraille = AppConfig.UsingBraille;
 
 			_TextBoxPanel.Dock = DockStyle.Fill;
@@ -96,7 +96,12 @@ namespace Sgry.TelnoRix.AiBEdit
 			return mi;
 		}
 
-		MyMenuItem AddItem( MenuItem parent, string text, Shortcut shortcut, AiBEditAction action, List<MenuItem> group = null )
+		MyMenuItem AddItem( MenuItem parent, string text, Shortcut shortcut, AiBEditAction action )
+		{
+			return AddItem( parent, text, shortcut, action, null );
+		}
+
+		MyMenuItem AddItem( MenuItem parent, string text, Shortcut shortcut, AiBEditAction action, List<MenuItem> group )
 		{
 			MyMenuItem mi = new MyMenuItem();
 			mi.Text = text;

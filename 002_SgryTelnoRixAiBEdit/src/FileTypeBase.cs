@@ -44,7 +44,7 @@ namespace Sgry.TelnoRix.AiBEdit
 			if( _Extensions.Length == 0 )
 				return true;
 			string ext = Path.GetExtension( filePath );
-			return Array.Exists( _Extensions, e => string.Compare(e, ext, true) == 0 );
+			return Array.Exists( _Extensions, delegate( string e ) { return string.Compare(e, ext, true) == 0; } );
 		}
 
 		/// <summary>

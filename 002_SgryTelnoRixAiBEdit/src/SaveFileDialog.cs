@@ -21,7 +21,7 @@ namespace Sgry.TelnoRix.AiBEdit
 		public Encoding Encoding
 		{
 			get{ return OpenFileDialog.Encodings[Math.Max(_EncodingCombo.SelectedIndex, 0)]; }
-			set{ _EncodingCombo.SelectedIndex = Math.Max( Array.FindIndex(OpenFileDialog.Encodings, e => e.CodePage == value.CodePage), 0 ); }
+			set{ _EncodingCombo.SelectedIndex = Math.Max( Array.FindIndex(OpenFileDialog.Encodings, delegate( Encoding e ) { return e.CodePage == value.CodePage; }), 0 ); }
 		}
 
 		public bool WithBom

@@ -28,7 +28,7 @@ namespace Sgry.TelnoRix.Compilation
 			Application.EnableVisualStyles();
 
 			// make the compiler
-			string argument = String.Join( " ", args.Skip(1).Select( a => a.Contains(" ") ? "\""+a+"\"" : a ) );
+			string argument = String.Join( " ", args.Skip(1).Select( delegate( string a ) { return a.Contains(" ") ? "\""+a+"\"" : a; } ) );
 			Compiler compiler;
 			if( args[0] == "csc" )
 				compiler = new CscCompiler( argument, Environment.CurrentDirectory );

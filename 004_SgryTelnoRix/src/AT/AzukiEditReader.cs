@@ -15,17 +15,27 @@ namespace Sgry.TelnoRix.AT
 		List<AzukiEdit> _Editors = new List<AzukiEdit>( 4 );
 		AzukiEdit _LastEditor; // the editor whose state the fields below hold
 		int _LastLine, _LastAnchor, _LastCaret;
+		bool _SpeaksAfterCaretOnLineChange;
+		bool _SpeaksChangedPartOnSelect;
 		#endregion
 
 		/// <summary>
 		/// Gets or sets whether a line reached is spoken from the caret rather than whole.
 		/// </summary>
-		public bool SpeaksAfterCaretOnLineChange { get; set; }
+		public bool SpeaksAfterCaretOnLineChange
+		{
+			get{ return _SpeaksAfterCaretOnLineChange; }
+			set{ _SpeaksAfterCaretOnLineChange = value; }
+		}
 
 		/// <summary>
 		/// Gets or sets whether extending a selection speaks the part added to it.
 		/// </summary>
-		public bool SpeaksChangedPartOnSelect { get; set; }
+		public bool SpeaksChangedPartOnSelect
+		{
+			get{ return _SpeaksChangedPartOnSelect; }
+			set{ _SpeaksChangedPartOnSelect = value; }
+		}
 
 		#region Registration
 		public void Add( AzukiEdit editor )
