@@ -129,7 +129,7 @@ namespace Sgry.TelnoRix.Tests
 
 			app = StartApp( 0, 0, "" );
 			AzukiEdit azuki = (AzukiEdit)app.ActiveDocument.Editor;
-			Assert.Equal( "True Smart True 4", string.Join(" ", azuki.UseSmartHome, AppConfig.AutoIndentMode, azuki.ConvertsTabToSpaces, azuki.TabWidth) );
+			Assert.Equal( "True Smart True 4", string.Join(" ", AppConfig.UseSmartHome, AppConfig.AutoIndentMode, azuki.ConvertsTabToSpaces, azuki.TabWidth) );
 			Stop( app );
 		}
 

@@ -156,7 +156,7 @@ namespace Sgry.TelnoRix.Tests
 			Encoding eucJp = Encoding.GetEncoding( 51932 );
 			File.WriteAllBytes( path, eucJp.GetBytes("いろは\nにほへと\n") );
 			AppLogic app = StartApp( 0, 0, "" );
-			using( new ModalAnswerer( ModalAnswerer.ChooseFile(path, f => ((Sgry.TelnoRix.AiBEdit.OpenFileDialog)f).Encoding = eucJp) ) )
+			using( new ModalAnswerer( ModalAnswerer.ChooseFile(path, f => f.Controls.OfType<Panel>().Single().Controls.OfType<ComboBox>().Single().SelectedIndex = 5) ) ) // EUC-JP
 				app.OpenDocument();
 			app.ActiveDocument.SetCaretIndex( 1, 2 );
 			app.CloseDocument();

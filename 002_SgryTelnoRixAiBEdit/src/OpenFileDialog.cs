@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
@@ -25,12 +24,11 @@ namespace Sgry.TelnoRix.AiBEdit
 		CheckBox _BomCheck = new CheckBox();
 
 		/// <summary>
-		/// Gets or sets the encoding chosen, null for detection.
+		/// Gets the encoding chosen, null for detection.
 		/// </summary>
 		public Encoding Encoding
 		{
 			get{ return (_EncodingCombo.SelectedIndex <= 0) ? null : Encodings[_EncodingCombo.SelectedIndex - 1]; }
-			set{ _EncodingCombo.SelectedIndex = (value == null) ? 0 : Array.FindIndex( Encodings, e => e.CodePage == value.CodePage ) + 1; }
 		}
 
 		/// <summary>

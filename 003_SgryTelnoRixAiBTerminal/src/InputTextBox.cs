@@ -27,10 +27,9 @@ namespace Sgry.TelnoRix.AiBTerminal {
 		}
 
 		/// <summary>
-		/// Gets or sets the folder whose file names complete the input.
+		/// Sets the folder whose file names complete the input.
 		/// </summary>
 		public string WorkDir {
-			get { return _WorkDir; }
 			set { _WorkDir = value; }
 		}
 

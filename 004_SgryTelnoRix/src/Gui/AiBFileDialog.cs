@@ -29,7 +29,6 @@ namespace Sgry.TelnoRix.Gui
 		Label _FilterLabel = new Label();
 		ComboBox _FilterCombo = new ComboBox();
 		Localizer _Localizer = new Localizer();
-		string _Filter = "";
 		string[] _Patterns = new string[0];
 		int _FilterIndex;
 		string _Folder;
@@ -60,23 +59,20 @@ namespace Sgry.TelnoRix.Gui
 		}
 
 		/// <summary>
-		/// Gets or sets the folder shown first; the current folder when it is not set.
+		/// Sets the folder shown first; the current folder when it is not set.
 		/// </summary>
 		public string InitialDirectory
 		{
-			get{ return _InitialDirectory; }
 			set{ _InitialDirectory = value; }
 		}
 
 		/// <summary>
-		/// Gets or sets the filters as "description|pattern;pattern|description|pattern...".
+		/// Sets the filters as "description|pattern;pattern|description|pattern...".
 		/// </summary>
 		public string Filter
 		{
-			get{ return _Filter; }
 			set
 			{
-				_Filter = value;
 				string[] parts = value.Split( '|' );
 				_Patterns = new string[parts.Length / 2];
 				_FilterCombo.Items.Clear();

@@ -20,9 +20,9 @@ namespace Sgry.TelnoRix.Gui
 		event EventHandler DirtyStateChanged;
 
 		/// <summary>
-		/// Gets or sets whether Home moves to the first non-blank character of the line first.
+		/// Sets whether Home moves to the first non-blank character of the line first.
 		/// </summary>
-		bool UseSmartHome { get; set; }
+		bool UseSmartHome { set; }
 		void SetFileType( string fileTypeName, AutoIndentMode autoIndentMode );
 
 		int GetCaretIndex();

@@ -49,7 +49,6 @@ namespace Sgry.TelnoRix.Gui
 		#region Editing options
 		public bool UseSmartHome
 		{
-			get{ return _UseSmartHome; }
 			set{ _UseSmartHome = value; }
 		}
 
