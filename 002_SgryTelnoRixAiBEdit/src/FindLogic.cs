@@ -18,10 +18,8 @@ namespace Sgry.TelnoRix.AiBEdit
 		{
 			int begin, end;
 			editor.GetSelection( out begin, out end );
-			index = -1;
 			length = cond.Pattern.Length;
-			if( length != 0 )
-				index = editor.Text.IndexOf( cond.Pattern, end, StringComparison.Ordinal );
+			index = editor.Text.IndexOf( cond.Pattern, end, StringComparison.Ordinal );
 			return (0 <= index);
 		}
 
@@ -36,7 +34,7 @@ namespace Sgry.TelnoRix.AiBEdit
 			index = -1;
 			length = cond.Pattern.Length;
 			// the whole match must end at or before the selection's start
-			if( length != 0 && length <= begin )
+			if( length <= begin )
 				index = editor.Text.LastIndexOf( cond.Pattern, begin - 1, StringComparison.Ordinal );
 			return (0 <= index);
 		}

@@ -3,7 +3,6 @@
 // AzukiEdit builds on: a plain multi-line TextBox with the options that AiBEdit sets. Tab-to-spaces
 // and full-width-space conversion act on typed text; line numbers and the current-line highlight
 // are drawing, which this stand-in does not do.
-using System;
 using System.Windows.Forms;
 
 namespace Sgry.Azuki.WinForms
@@ -32,7 +31,7 @@ namespace Sgry.Azuki.WinForms
 		public int TabWidth
 		{
 			get{ return _TabWidth; }
-			set{ _TabWidth = Math.Max( 1, value ); }
+			set{ _TabWidth = value; }
 		}
 
 		// The tab is taken on its key-down: Mono's TextBox inserts it there, before the KeyPress.

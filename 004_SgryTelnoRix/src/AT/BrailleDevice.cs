@@ -27,16 +27,13 @@ namespace Sgry.TelnoRix.AT
 		/// </summary>
 		public static BrailleDevice FromID( int id )
 		{
-			lock( _Devices )
+			BrailleDevice device;
+			if( _Devices.TryGetValue(id, out device) == false )
 			{
-				BrailleDevice device;
-				if( _Devices.TryGetValue(id, out device) == false )
-				{
-					device = new BrailleDevice( id );
-					_Devices[id] = device;
-				}
-				return device;
+				device = new BrailleDevice( id );
+				_Devices[id] = device;
 			}
+			return device;
 		}
 
 		/// <summary>
