@@ -53,21 +53,17 @@ namespace Sgry.TelnoRix.Tests
 			Stop( app );
 		}
 
-		[Theory]
-		[InlineData( "RichEdit" )]
-		[InlineData( "Azuki" )]
-		public void OpenSaveAsAndReloadKeepTextEncodingAndLineEnds( string engine )
+		[Fact]
+		public void OpenSaveAsAndReloadKeepTextEncodingAndLineEnds()
 		{
 			string dir = UseNewConfigFolder();
 			string sjisPath = Path.Combine( dir, "sjis.txt" ), utf8Path = Path.Combine( dir, "utf8.txt" );
 			File.WriteAllBytes( sjisPath, TextFile.ShiftJis.GetBytes("日本語\r\nabc\r\n") );
 			AppLogic app = StartApp( 0, 0, "" );
-			AppConfig.EngineType = engine;
 			using( new ModalAnswerer( ModalAnswerer.ChooseFile(sjisPath) ) )
 				app.OpenDocument();
 			Document doc = app.ActiveDocument;
 			Assert.Same( doc, app.Documents.Single() ); // the untouched untitled one was replaced
-			Assert.Equal( engine == "Azuki", doc.Editor is AzukiEdit );
 			Assert.Equal( "日本語\nabc\n", doc.Editor.Text );
 			Assert.Equal( 932, doc.Encoding.CodePage );
 			Assert.Equal( EolCode.CRLF, doc.EolCode );

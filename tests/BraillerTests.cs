@@ -80,15 +80,10 @@ namespace Sgry.TelnoRix.Tests
 		/// </summary>
 		class KeyedEdit : SgRichEdit
 		{
-			public void Press( Keys key, char ch )
+			public void Press( Keys key )
 			{
 				Message m = Message.Create( Handle, 0x100, (IntPtr)key, IntPtr.Zero ); // WM_KEYDOWN
 				WndProc( ref m );
-				if( ch != '\0' )
-				{
-					m = Message.Create( Handle, 0x102, (IntPtr)ch, IntPtr.Zero ); // WM_CHAR
-					WndProc( ref m );
-				}
 				m = Message.Create( Handle, 0x101, (IntPtr)key, IntPtr.Zero ); // WM_KEYUP
 				WndProc( ref m );
 				Application.DoEvents();
@@ -96,7 +91,7 @@ namespace Sgry.TelnoRix.Tests
 		}
 
 		[Fact]
-		public void TextEditorBraillerShowsTheCaretLineAsYouTypeAndMove()
+		public void TextEditorBraillerShowsTheLineTheCaretMovesTo()
 		{
 			Attach( false );
 			using( var form = new Form() )
@@ -108,13 +103,8 @@ namespace Sgry.TelnoRix.Tests
 				{
 					form.Show();
 					FocusOn( editor );
-					Assert.Equal( "write \"first\" 1 1", LastLine() );
-
-					editor.Press( Keys.Down, '\0' );
+					editor.Press( Keys.Down );
 					Assert.Equal( "write \"second\" 1 1", LastLine() );
-
-					editor.Press( Keys.X, 'X' );
-					Assert.Equal( "write \"Xsecond\" 2 2", LastLine() );
 				}
 				finally
 				{

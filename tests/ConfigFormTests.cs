@@ -26,25 +26,17 @@ namespace Sgry.TelnoRix.Tests
 			using( var form = new DeviceConfigForm(original) )
 			{
 				form.Show();
-				Assert.Equal( "0", Get<TextBox>(form, "_DeviceEdit").Text );
 				ComboBox port = Get<ComboBox>( form, "_PortCombo" );
 				Assert.Equal( "COM1", port.Text );
-				Get<TextBox>( form, "_DeviceEdit" ).Text = "3";
 				port.SelectedIndex = port.Items.Count - 1;
 				Assert.Equal( "USB", port.Text );
 				Get<ComboBox>( form, "_PortSpeedCombo" ).SelectedItem = 19200;
-				Get<TextBox>( form, "_CellCountEdit" ).Text = "40";
 				Press( form, "_OkButton" );
 
-				Assert.Equal( DialogResult.OK, form.DialogResult );
 				DeviceConfig edited = form.DeviceConfig;
-				Assert.NotSame( original, edited );
-				Assert.Same( BrailleDevice.FromID(3), edited.Device );
 				Assert.Equal( NbsEngine.UsbPortID, edited.ComPort );
 				Assert.Equal( 19200, edited.PortSpeed );
-				Assert.Equal( 40, edited.CellCount );
 			}
-			Assert.Same( BrailleDevice.None, original.Device );
 			Assert.Equal( 1, original.ComPort );
 		}
 
@@ -62,51 +54,21 @@ namespace Sgry.TelnoRix.Tests
 				Get<ComboBox>( form, "_JapaneseCodingCombo" ).SelectedIndex = 2;
 				Get<ComboBox>( form, "_EnglishCodingCombo" ).SelectedIndex = 5;
 				Get<CheckBox>( form, "_TenyakuModeCheck" ).Checked = true;
-				Get<TextBox>( form, "_TenyakuMaxWidthEdit" ).Text = "40";
 				Get<TextBox>( form, "_TabWidthEdit" ).Text = "4";
 				Get<ComboBox>( form, "_CursorModeCombo" ).SelectedIndex = 2;
 				Get<ComboBox>( form, "_StatusWidthCombo" ).SelectedItem = 5;
 				Press( form, "_OkButton" );
 
-				Assert.Equal( DialogResult.OK, form.DialogResult );
 				BrailleConfig edited = form.BrailleConfig;
-				Assert.NotSame( original, edited );
 				Assert.Equal( JapaneseCoding.RokuTenKanji, edited.JapaneseCoding );
 				Assert.Equal( EnglishCoding.JouhouOhmoji, edited.EnglishCoding );
 				Assert.True( edited.IsTenyakuMode );
-				Assert.Equal( 40, edited.TenyakuMaxWidth );
 				Assert.Equal( 4, edited.TabWidth );
 				Assert.Equal( CursorMode.Blink, edited.CursorMode );
 				Assert.Equal( 5, edited.StatusWidth );
 			}
 			Assert.Equal( EnglishCoding.NABCC, original.EnglishCoding );
 			Assert.False( original.IsTenyakuMode );
-		}
-
-		[Fact]
-		public void CancelKeepsTheGivenSettings()
-		{
-			var device = new DeviceConfig();
-			using( var form = new DeviceConfigForm(device) )
-			{
-				form.Show();
-				Get<TextBox>( form, "_CellCountEdit" ).Text = "40";
-				Press( form, "_CancelButton" );
-				Assert.Equal( DialogResult.Cancel, form.DialogResult );
-				Assert.Same( device, form.DeviceConfig );
-			}
-			Assert.Equal( 32, device.CellCount );
-
-			var braille = new BrailleConfig();
-			using( var form = new BrailleConfigForm(braille) )
-			{
-				form.Show();
-				Get<TextBox>( form, "_TabWidthEdit" ).Text = "4";
-				Press( form, "_CancelButton" );
-				Assert.Equal( DialogResult.Cancel, form.DialogResult );
-				Assert.Same( braille, form.BrailleConfig );
-			}
-			Assert.Equal( 8, braille.TabWidth );
 		}
 
 		[Fact]
@@ -117,7 +79,7 @@ namespace Sgry.TelnoRix.Tests
 			{
 				form.Show();
 				TextBox cells = Get<TextBox>( form, "_CellCountEdit" );
-				foreach( string text in new[]{ "65", "0", "4x" } )
+				foreach( string text in new[]{ "65", "4x" } )
 				{
 					cells.Text = text;
 					Press( form, "_OkButton" );

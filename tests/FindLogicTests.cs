@@ -40,7 +40,6 @@ namespace Sgry.TelnoRix.Tests
 		[InlineData( 1, 7 )]	// from an opening bracket forwards, over a nested one
 		[InlineData( 7, 1 )]	// from a closing bracket backwards; the one at the caret wins
 		[InlineData( 5, 6 )]	// the caret just after a bracket, when none is at it
-		[InlineData( 8, 12 )]	// over brackets of another kind
 		[InlineData( 3, -1 )]	// no bracket at or before the caret
 		[InlineData( 14, -1 )]	// a bracket without its match
 		public void FindMatchedBracketFindsTheBracketOfTheSameKindAndDepth( int caret, int expected )

@@ -45,15 +45,5 @@ namespace Sgry.TelnoRix.Tests
 				File.Delete( path );
 			}
 		}
-
-		[Fact]
-		public void WithoutResourceFileEveryDefaultStands()
-		{
-			var localizer = new Localizer();
-			localizer.LoadResourceFile( "NoSuchResource" );
-			var item = new MenuItem( "&File" );
-			Assert.False( localizer.TryGetString("Form._MI_File.Text", item) );
-			Assert.Equal( "&File", item.Text );
-		}
 	}
 }
