@@ -15,8 +15,7 @@ namespace Sgry.TelnoRix.AT
 		List<AzukiEdit> _Editors = new List<AzukiEdit>( 4 );
 		AzukiEdit _LastEditor; // the editor whose state the fields below hold
 		int _LastLine, _LastAnchor, _LastCaret;
-		bool _SpeaksAfterCaretOnLineChange;
-		bool _SpeaksChangedPartOnSelect;
+		bool _SpeaksAfterCaretOnLineChange, _SpeaksChangedPartOnSelect;
 		#endregion
 
 		/// <summary>
