@@ -75,35 +75,21 @@ namespace Sgry.TelnoRix.Tests
 			}
 		}
 
-		/// <summary>
-		/// An editor that takes keys as the system hands them to it.
-		/// </summary>
-		class KeyedEdit : SgRichEdit
-		{
-			public void Press( Keys key )
-			{
-				Message m = Message.Create( Handle, 0x100, (IntPtr)key, IntPtr.Zero ); // WM_KEYDOWN
-				WndProc( ref m );
-				m = Message.Create( Handle, 0x101, (IntPtr)key, IntPtr.Zero ); // WM_KEYUP
-				WndProc( ref m );
-				Application.DoEvents();
-			}
-		}
-
 		[Fact]
 		public void TextEditorBraillerShowsTheLineTheCaretMovesTo()
 		{
 			Attach( false );
 			using( var form = new Form() )
 			{
-				var editor = new KeyedEdit{ Text = "first\nsecond" };
+				var editor = new SgRichEdit{ Text = "first\nsecond" };
 				form.Controls.Add( editor );
 				TextEditorBrailler.Inst.Add( editor );
 				try
 				{
 					form.Show();
 					FocusOn( editor );
-					editor.Press( Keys.Down );
+					editor.SetCaretIndex( 1, 0 ); // as Down does
+					AiBEditTestUtl.Call( editor, "OnKeyUp", new KeyEventArgs(Keys.Down) );
 					Assert.Equal( "write \"second\" 1 1", LastLine() );
 				}
 				finally

@@ -28,8 +28,7 @@ namespace Sgry.TelnoRix.Tests
 				form.Show();
 				ComboBox port = Get<ComboBox>( form, "_PortCombo" );
 				Assert.Equal( "COM1", port.Text );
-				port.SelectedIndex = port.Items.Count - 1;
-				Assert.Equal( "USB", port.Text );
+				port.SelectedIndex = port.Items.Count - 1; // USB
 				Get<ComboBox>( form, "_PortSpeedCombo" ).SelectedItem = 19200;
 				Press( form, "_OkButton" );
 

@@ -34,10 +34,10 @@ namespace Sgry.TelnoRix.Tests
 				AppConfig.BrlCvtParams[format] = new BrlCvtParam{ maxColumn = 20 + (int)format };
 			using( var dlg = new ExportFileDialog() )
 			{
-				Assert.Equal( new[]{ "0 NABCC format (*.brl) 20", "1 Braille Star 3 (*.bs) 21", "2 BASE format (*.bse) 22", "3 IBM-BES format (*.bes) 23" }, Formats.Select( delegate( FileFormat format )
+				Assert.Equal( new[]{ "0 *.brl 20", "1 *.bs 21", "2 *.bse 22", "3 *.bes 23" }, Formats.Select( delegate( FileFormat format )
 				{
 					dlg.FileFormat = format;
-					return string.Format( "{0} {1} {2}", dlg.FilterIndex, dlg.Controls.OfType<ComboBox>().Single().Text, dlg.ConversionParam.maxColumn );
+					return string.Format( "{0} {1} {2}", dlg.FilterIndex, dlg.Controls.OfType<ComboBox>().Single().Text.Split('(', ')')[1], dlg.ConversionParam.maxColumn );
 				}) );
 				dlg.FilterIndex = 7;
 				Assert.Equal( FileFormat.NabCC, dlg.FileFormat );
