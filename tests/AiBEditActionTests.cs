@@ -51,6 +51,65 @@ namespace Sgry.TelnoRix.Tests
 			return path;
 		}
 
+		/// <summary>
+		/// Gives the line Go to Line showed and the caret after OK (Cancel if refused).
+		/// </summary>
+		static string GoToLine( AppLogic app, string typed )
+		{
+			string shown = null;
+			using( new ModalAnswerer( delegate( Form f )
+				{
+					shown = f.Controls["_LineEdit"].Text;
+					f.Controls["_LineEdit"].Text = typed;
+					ModalAnswerer.Click("OK")( f );
+					if( f.DialogResult != DialogResult.OK )
+						ModalAnswerer.Click("Cancel")( f );
+				}) )
+				Click( app, "Edit", "Go to Line" );
+			return shown + " " + app.ActiveDocument.Editor.GetCaretIndex();
+		}
+
+		[Fact]
+		public void GoToLineAndFindMoveTheCaretAndF3AndShiftF3FindAgain()
+		{
+			UseNewConfigFolder();
+			AppLogic app = StartApp( 0, 0, "" );
+			ITextEditor editor = app.ActiveDocument.Editor;
+			editor.Replace( "ab\nab\nab" );
+			Assert.Equal( "3 3", GoToLine(app, "2") ); // to the line's head
+			Assert.Equal( "2 6", GoToLine(app, "9") ); // past the end: the last line
+			Assert.Equal( "3 6", GoToLine(app, "0") ); // refused
+
+			editor.SetSelection( 1, 1 );
+			using( new ModalAnswerer( delegate( Form f )
+				{
+					Assert.Equal( "ab", f.Controls["_PatternEdit"].Text ); // the word at the caret
+					f.Controls["_PatternEdit"].Text = "b";
+					ModalAnswerer.Click("OK")( f );
+				}) )
+				Click( app, "Edit", "Find..." );
+			int found = editor.GetCaretIndex();
+			Call( app.MainForm, "ProcessCmdKey", new Message(), Keys.F3 );
+			int next = editor.GetCaretIndex();
+			Call( app.MainForm, "ProcessCmdKey", new Message(), Keys.Shift | Keys.F3 );
+			Assert.Equal( "2 5 2 b", string.Join(" ", found, next, editor.GetCaretIndex(), editor.SelectedText) );
+			editor.IsDirty = false;
+			Stop( app );
+		}
+
+		[Fact]
+		public void StartAiBTerminalTellsWhenTheTerminalIsMissing()
+		{
+			UseNewConfigFolder();
+			AppLogic app = StartApp( 0, 0, "" );
+			using( var answers = new ModalAnswerer( ModalAnswerer.Click("OK") ) )
+			{
+				Click( app, "Tools", "Start AiB Terminal" ); // the test host's folder has none
+				Assert.StartsWith( "Failed to launch AiB Terminal.", answers.Messages.Single() );
+			}
+			Stop( app );
+		}
+
 		[Fact]
 		public void DocumentListActivatesTheChosenDocumentAndBeepsWithNone()
 		{

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -156,6 +157,35 @@ namespace Sgry.TelnoRix.Tests
 			_Form.Config.CursorOnOutputLine = true;
 			PressEscape();
 			Assert.Equal( 8, _Form.OutputWindow.GetCaretIndex() );
+		}
+
+		[Fact]
+		public void MenuSendsControlBreakSavesAndClearsTheOutputAndTellsWhenAiBEditIsMissing()
+		{
+			string log = Path.Combine( _Dir, "kernel32.log" ), path = Path.Combine( _Dir, "log" );
+			Environment.SetEnvironmentVariable( "AIB_KERNEL32_LOG", log );
+			Start( false );
+			Enter( "echo $$" );
+			Assert.True( WaitFor(() => _Form.OutputText.EndsWith("\n")) );
+			_Form.Menu.MenuItems[1].MenuItems[5].PerformClick();
+			AiBEditTestUtl.Call( _Form, "ProcessCmdKey", new Message(), Keys.Control | Keys.Pause );
+			Environment.SetEnvironmentVariable( "AIB_KERNEL32_LOG", null );
+			string sent = "GenerateConsoleCtrlEvent 1 " + _Form.OutputText.Trim();
+			Assert.Equal( new[]{ sent, sent }, File.ReadAllLines(log) );
+
+			using( var answers = new ModalAnswerer( delegate( Form f )
+				{
+					f.Controls.OfType<ComboBox>().ElementAt( 1 ).Text = path; // the file name
+					((Button)f.AcceptButton).PerformClick();
+				}, ModalAnswerer.Click("OK") ) )
+			{
+				_Form.Menu.MenuItems[0].MenuItems[0].PerformClick();
+				_Form.Menu.MenuItems[4].MenuItems[0].PerformClick(); // Open Manual: no AiBEdit here
+				Assert.StartsWith( "Failed to start AiBEdit.", answers.Messages.Single() );
+			}
+			Assert.Equal( _Form.OutputText, File.ReadAllText(path + ".txt") );
+			_Form.Menu.MenuItems[1].MenuItems[4].PerformClick();
+			Assert.Equal( "", _Form.OutputText );
 		}
 
 		[Theory]
