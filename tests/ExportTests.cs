@@ -37,7 +37,7 @@ namespace Sgry.TelnoRix.Tests
 				Assert.Equal( new[]{ "0 *.brl 20", "1 *.bs 21", "2 *.bse 22", "3 *.bes 23" }, Formats.Select( delegate( FileFormat format )
 				{
 					dlg.FileFormat = format;
-					return string.Format( "{0} {1} {2}", dlg.FilterIndex, dlg.Filter.Split('|')[2*dlg.FilterIndex + 1], dlg.ConversionParam.maxColumn );
+					return string.Format( "{0} {1} {2}", dlg.FilterIndex, dlg.Controls.OfType<ComboBox>().Single().Text.Split('(', ')')[1], dlg.ConversionParam.maxColumn );
 				}) );
 				dlg.FilterIndex = 7;
 				Assert.Equal( FileFormat.NabCC, dlg.FileFormat );
