@@ -68,6 +68,17 @@ namespace Sgry.TelnoRix.Tests
 		}
 
 		[Fact]
+		public void OutlineMovesTheCaretToTheChosenDefinitionsLineEvenTheFirst()
+		{
+			UseNewConfigFolder();
+			AppLogic app = StartApp( 4, 1, NewFile("o.cs", "class A\n{\n}\nclass B\n") );
+			using( new ModalAnswerer( f => { f.Controls.OfType<ListBox>().Single().SelectedIndex = 0; ModalAnswerer.Click("OK")( f ); } ) )
+				Click( app, "Edit", "Outline" );
+			Assert.Equal( 0, app.ActiveDocument.Editor.GetCaretIndex() );
+			Stop( app );
+		}
+
+		[Fact]
 		public void SpeakActionsAndTheInsertKeyReachTheReaderOrAMessageBox()
 		{
 			UseNewConfigFolder();

@@ -56,7 +56,7 @@ namespace Sgry.TelnoRix.Tests
 
 			Assert.Equal( new[]{ "4: void F()" }, shown );
 			Assert.Equal( text.IndexOf("\tvoid G"), chosen );
-			Assert.True( cancelled <= 0 );
+			Assert.Equal( -1, cancelled );
 		}
 
 		/// <summary>

@@ -241,9 +241,8 @@ namespace Sgry.TelnoRix.AiBEdit
 			ITextEditor editor = doc.Editor;
 			int newCaret = doc.FileType.ShowOutline( app.MainForm,
 			                                         editor.Text, editor.GetCaretIndex() );
-			// A return of 0 is treated the same as a cancel, so an outline entry at the very start
-			// of the text cannot move the caret; negative values also mean no selection.
-			if( 0 < newCaret )
+			// A negative return means no selection; 0 is an entry at the very start of the text.
+			if( 0 <= newCaret )
 			{
 				// The caret goes to the start of the line that contains the returned character
 				// index, not to the index itself.
