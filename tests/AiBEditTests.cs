@@ -141,10 +141,14 @@ namespace Sgry.TelnoRix.Tests
 			using( new ModalAnswerer( ModalAnswerer.Click("Cancel") ) )
 				app.MainForm.Close();
 			Assert.Single( app.Documents );
-			using( new ModalAnswerer( ModalAnswerer.Click("No") ) )
+			app.CreateUntitledDocument();
+			app.ActiveDocument.Editor.Replace( "y" );
+			// the active one is not saved; the other one is saved with its own text
+			using( new ModalAnswerer( ModalAnswerer.Click("No"), ModalAnswerer.Click("Yes"), ModalAnswerer.ChooseFile(Path.Combine(dir, "u1.txt")) ) )
 				app.MainForm.Close();
 			Assert.Empty( app.Documents );
-			Assert.Equal( new[]{ "a.txt" }, Directory.GetFiles(dir).Select(Path.GetFileName) );
+			Assert.Equal( new[]{ "a.txt", "u1.txt" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n) );
+			Assert.Equal( "z", File.ReadAllText(Path.Combine(dir, "u1.txt")) );
 			Assert.True( File.Exists(Path.Combine(dir, "AiBEdit", "AiBEdit.ini")) );
 			app.Dispose();
 		}

@@ -844,13 +844,16 @@ namespace Sgry.TelnoRix.AiBEdit
 		#endregion
 		#region Doc SAVING
 		/// <summary>
-		/// A document with no path goes through Save As, which always saves the active document and
-		/// not necessarily the one passed in.
+		/// A document with no path is made the active one and goes through Save As, which saves the
+		/// active document.
 		/// </summary>
 		public bool SaveDocument( Document doc )
 		{
 			if( doc.Path == null )
+			{
+				DocViewMan_Activate( doc );
 				return SaveDocumentAs();
+			}
 			else if( doc.IsModified == false )
 				return true;
 
