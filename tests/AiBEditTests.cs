@@ -211,6 +211,8 @@ namespace Sgry.TelnoRix.Tests
 			Assert.Equal( new[]{ "b.rb", "Untitled1" }, app.Documents.Select(d => d.DisplayName).OrderBy(n => n) );
 			Call( form.TabControl, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 3, 3, 0) );
 			Assert.Equal( "b.rb Java", state() );
+			CtrlTab( form, 1, false );
+			Assert.Equal( "Untitled1 Text", state() );
 			Stop( app );
 		}
 

@@ -285,11 +285,12 @@ namespace Sgry.TelnoRix.AiBEdit
 
 		#region Document Switching
 		/// <summary>
-		/// Kept as the start counterpart of EndSwitchingDocument; no state needs preparing before
-		/// cycling.
+		/// Starts cycling from the active document, which a tab click or the Window menu may have
+		/// changed since the last switch.
 		/// </summary>
 		public void BeginSwitchingDocument()
 		{
+			_SwitchingDocument_Index = _Documents.IndexOf( _ActiveDocument );
 		}
 
 		public void EndSwitchingDocument()
