@@ -192,12 +192,17 @@ namespace Sgry.TelnoRix.Tests
 			Assert.Equal( "write \"beta\" 1 1", Take(DisplayLog).Last() );
 			Click( app, "Window", "Previous Document" );
 			Assert.Equal( "write \"xalpha\" 2 2", Take(DisplayLog).Last() );
+			// the display still follows after a failed open and after opening an open file
+			using( new ModalAnswerer( ModalAnswerer.Click("OK") ) )
+				app.OpenDocument( Path.Combine(Dir, "missing.txt") );
+			app.OpenDocument( Path.Combine(Dir, "b.txt") );
+			Assert.Equal( "write \"beta\" 1 1", Take(DisplayLog).Last() );
 
 			Click( app, "Braille", "Use Braille" );
 			Assert.Equal( new[]{ "clear", "detach" }, Take(DisplayLog) );
 			Assert.False( app.MainForm.UsingBraille || NbsEngine.Instance.IsAttached );
-			app.ActiveDocument.Editor.IsDirty = false;
-			Stop( app );
+			using( new ModalAnswerer( ModalAnswerer.Click("No") ) )
+				Stop( app );
 		}
 
 		[Fact]

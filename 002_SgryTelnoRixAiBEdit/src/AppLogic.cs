@@ -777,6 +777,7 @@ namespace Sgry.TelnoRix.AiBEdit
 			if( existingDoc != null )
 			{
 				DocViewMan_Activate( existingDoc );
+				NbsEngine.Instance.EndUpdate();
 				return true;
 			}
 
@@ -805,6 +806,7 @@ namespace Sgry.TelnoRix.AiBEdit
 										   Path.GetFileName(filePath),
 										   ex );
 				doc.Dispose();
+				NbsEngine.Instance.EndUpdate();
 				return false;
 			}
 
