@@ -192,11 +192,13 @@ namespace Sgry.TelnoRix.Tests
 			Assert.Equal( "write \"beta\" 1 1", Take(DisplayLog).Last() );
 			Click( app, "Window", "Previous Document" );
 			Assert.Equal( "write \"xalpha\" 2 2", Take(DisplayLog).Last() );
-			// the display still follows after a failed open and after opening an open file
+			// the display still follows after a failed open and after opening an open file (spelled
+			// another way)
 			using( new ModalAnswerer( ModalAnswerer.Click("OK") ) )
 				app.OpenDocument( Path.Combine(Dir, "missing.txt") );
-			app.OpenDocument( Path.Combine(Dir, "b.txt") );
+			app.OpenDocument( Path.Combine(Dir, ".", "b.txt") );
 			Assert.Equal( "write \"beta\" 1 1", Take(DisplayLog).Last() );
+			Assert.Equal( 2, app.Documents.Count );
 
 			Click( app, "Braille", "Use Braille" );
 			Assert.Equal( new[]{ "clear", "detach" }, Take(DisplayLog) );

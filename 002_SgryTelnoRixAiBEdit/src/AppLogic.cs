@@ -772,6 +772,10 @@ namespace Sgry.TelnoRix.AiBEdit
 			// suppress braille display update
 			NbsEngine.Instance.BeginUpdate();
 
+			// fetch path string exactly formed with current case type of each character
+			//  ..so that false-detecting of update of editing file can be avoidable.
+			filePath = Utl.ReGetFilePath( filePath );
+
 			// if the document is already opended, just activate it
 			Document existingDoc = Utl.FindDocumentByPath( _Documents, filePath );
 			if( existingDoc != null )
@@ -780,10 +784,6 @@ namespace Sgry.TelnoRix.AiBEdit
 				NbsEngine.Instance.EndUpdate();
 				return true;
 			}
-
-			// fetch path string exactly formed with current case type of each character
-			//  ..so that false-detecting of update of editing file can be avoidable.
-			filePath = Utl.ReGetFilePath( filePath );
 
 			// fetch encoding
 			AppConfig.GetMruFileInfo( filePath, ref encoding, ref withBom, ref line, ref col );
