@@ -88,13 +88,17 @@ namespace Sgry.TelnoRix.Tests
 			Assert.Equal( new byte[]{ 0xEF, 0xBB, 0xBF }.Concat(Encoding.UTF8.GetBytes("日本語\nabc\nx")), File.ReadAllBytes(utf8Path) );
 			Assert.Equal( "utf8.txt - AiBEdit", app.MainForm.Text );
 
-			// changed by another program: the question on activation reloads it
+			// changed by another program while changed here and not active: the questions on
+			// activation reload it
+			doc.Editor.Replace( "y" );
+			app.CreateUntitledDocument();
 			File.WriteAllText( utf8Path, "新しい\r\n", new UTF8Encoding(true) );
 			File.SetLastWriteTime( utf8Path, DateTime.Now.AddMinutes(1) );
-			using( var answers = new ModalAnswerer( ModalAnswerer.Click("Yes") ) )
+			using( var answers = new ModalAnswerer( ModalAnswerer.Click("Yes"), ModalAnswerer.Click("Yes") ) )
 			{
 				Call( app.MainForm, "OnActivated", EventArgs.Empty );
-				Assert.Equal( "utf8.txt was modified by other program. Reload file?", answers.Messages.Single() );
+				Assert.Equal( new[]{ "utf8.txt was modified by other program. Reload file?",
+					"utf8.txt was changed. Are you sure to discard changes?" }, answers.Messages );
 			}
 			Assert.Equal( "新しい\n", doc.Editor.Text );
 			Assert.False( doc.IsModified );

@@ -351,12 +351,12 @@ namespace Sgry.TelnoRix.AiBEdit
 		#endregion
 
 		#region Util
-		DialogResult ConfirmDiscardChanges()
+		DialogResult ConfirmDiscardChanges( Document doc )
 		{
 			string format = Localizer.TryGetString( "AiBEditForm.Msg_DiscardChanges",
 													"{0} was changed. Are you sure to discard changes?" );
 			return NbsMessageBox.Show( _MainForm,
-										string.Format(format, ActiveDocument.FileName),
+										string.Format(format, doc.FileName),
 										MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation );
 		}
 		#endregion
@@ -992,7 +992,7 @@ namespace Sgry.TelnoRix.AiBEdit
 
 			if( doc.IsModified )
 			{
-				DialogResult result = ConfirmDiscardChanges();
+				DialogResult result = ConfirmDiscardChanges( doc );
 				if( result != DialogResult.Yes )
 					return false;
 				// The user agreed to discard, so the flag is cleared before reloading.
