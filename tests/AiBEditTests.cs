@@ -217,6 +217,11 @@ namespace Sgry.TelnoRix.Tests
 			Assert.Equal( "b.rb Java", state() );
 			CtrlTab( form, 1, false );
 			Assert.Equal( "Untitled1 Text", state() );
+			// numbered in order after a close, and whole from the eleventh on
+			for( int i = 0; i < 9; i++ )
+				app.CreateUntitledDocument();
+			Assert.Equal( new[]{ "&0 b.rb", "&1 Untitled1", "&10 Untitled10" },
+						  form.WindowMenu.MenuItems.Cast<MenuItem>().Skip(4).Select(mi => mi.Text).Where((t, i) => i < 2 || i == 10) );
 			Stop( app );
 		}
 

@@ -1107,8 +1107,7 @@ namespace Sgry.TelnoRix.AiBEdit
 			wndMenuItem.Tag = doc;
 			wndMenuItem.Click += new EventHandler( DocMenu_Click );
 			// The window menu holds four fixed items before the document entries, so the first
-			// document gets "&0". The number is taken from the menu count at add time and is never
-			// renumbered after a close.
+			// document gets "&0". The number is the entry's place; a close renumbers the rest.
 			wndMenuItem.Text = string.Format( "&{0} {1}", visMenuItemCount - 4, doc.ToString() );
 			_MainForm.WindowMenu.MenuItems.Add( wndMenuItem );
 
@@ -1149,10 +1148,7 @@ namespace Sgry.TelnoRix.AiBEdit
 		{
 			// update child window title
 			MyMenuItem mi = Utl.FindWindowMenuItem( _MainForm, doc );
-			// The first three characters are the accelerator prefix written by DocViewMan_Add ("&0
-			// "), so this assumes single-digit numbering; from the eleventh document on, the
-			// prefix is four characters and part of the number ends up in the name.
-			mi.Text = mi.Text.Substring( 0, 3 ) + doc.ToString();
+			mi.Text = string.Format( "&{0} {1}", mi.Index - 4, doc.ToString() );
 
 			// update tab window
 			_MainForm.TabControl.Invalidate();
@@ -1192,6 +1188,8 @@ namespace Sgry.TelnoRix.AiBEdit
 
 			// remove it from registered documents
 			_Documents.Remove( doc );
+			foreach( Document other in _Documents )
+				DocViewMan_UpdateUI( other );
 		}
 
 		/// <summary>
