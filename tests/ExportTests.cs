@@ -79,8 +79,9 @@ namespace Sgry.TelnoRix.Tests
 					f => { ((ExportFileDialog)f).FileFormat = FileFormat.Base; ClickOption( f ); },
 					f => {
 						Assert.Equal( stored, ((ExportFileOptionDialog)f).ConversionParam );
-						Find( f, "_CplEdit" ).Text = "50";
-						((Button)f.AcceptButton).PerformClick();
+						f.ActiveControl = Find( f, "_CplEdit" ); // typed there, then Enter
+						f.ActiveControl.Text = "50";
+						Call( f, "ProcessDialogKey", Keys.Enter );
 					},
 					ModalAnswerer.Click( "OK" ),
 					f => { focused = f.ActiveControl.Name; Find( f, "_CplEdit" ).Text = "45"; ModalAnswerer.Click( "OK" )( f ); },

@@ -462,6 +462,7 @@ namespace Sgry.TelnoRix.AiBEdit
 			this._OkButton.TabIndex = 7;
 			this._OkButton.Text = "OK";
 			this._OkButton.UseVisualStyleBackColor = true;
+			this._OkButton.CausesValidation = false;
 			this._OkButton.Click += new EventHandler( this._OkButton_Click );
 			//
 			// _CancelButton
