@@ -90,5 +90,12 @@ namespace Sgry.TelnoRix.Tests
 			// the byte form refuses it
 			Assert.Throws<ArgumentOutOfRangeException>( () => engine.Write(new byte[4], 2, 1, null, LineEndMark.None) );
 		}
+
+		[Fact]
+		public void ATouchedByteOfAHalfWidthKanaLineGivesItsCharacter()
+		{
+			// one byte each in Shift_JIS, U+FF9F (a range end) included
+			Assert.Equal( 2, NbsEngine.SjisByteIndexToUnicodeIndex( "ﾊﾟｿｺﾝ", 2 ) );
+		}
 	}
 }

@@ -1357,13 +1357,12 @@ namespace Sgry.TelnoRix.AT
 
 			public static bool IsHalfWidthChar(char ch)
 			{
-				// This covers printable ASCII 0x20..0x7E. The listed ranges exclude both end
-				// values, so 0xff61 itself counts as full width.
+				// This covers printable ASCII 0x20..0x7E and the listed ranges, ends included.
 				if(' '<=ch && ch<'\x7f') return true;
-				if( 0xff61<ch && ch<0xff64) return true;
-				if( 0xff65<ch && ch<0xff9f) return true;
-				if( 0xffa0<ch && ch<0xffbd) return true;
-				if( 0xffe8<ch && ch<0xffee) return true;
+				if( 0xff61<=ch && ch<=0xff64) return true;
+				if( 0xff65<=ch && ch<=0xff9f) return true;
+				if( 0xffa0<=ch && ch<=0xffbd) return true;
+				if( 0xffe8<=ch && ch<=0xffee) return true;
 				return false;
 			}
 
