@@ -127,6 +127,17 @@ namespace Sgry.TelnoRix.Tests
 		}
 
 		[Fact]
+		public void OutlineMovesTheCaretToTheChosenDefinitionsLineEvenTheFirst()
+		{
+			UseNewConfigFolder();
+			AppLogic app = StartApp( 4, 1, NewFile("o.cs", "class A\n{\n}\nclass B\n") );
+			using( new ModalAnswerer( f => { f.Controls.OfType<ListBox>().Single().SelectedIndex = 0; ModalAnswerer.Click("OK")( f ); } ) )
+				Click( app, "Edit", "Outline" );
+			Assert.Equal( 0, app.ActiveDocument.Editor.GetCaretIndex() );
+			Stop( app );
+		}
+
+		[Fact]
 		public void SpeakActionsAndTheInsertKeyReachTheReaderOrAMessageBox()
 		{
 			UseNewConfigFolder();
@@ -240,12 +251,19 @@ namespace Sgry.TelnoRix.Tests
 			Assert.Equal( "write \"beta\" 1 1", Take(DisplayLog).Last() );
 			Click( app, "Window", "Previous Document" );
 			Assert.Equal( "write \"xalpha\" 2 2", Take(DisplayLog).Last() );
+			// the display still follows after a failed open and after opening an open file (spelled
+			// another way)
+			using( new ModalAnswerer( ModalAnswerer.Click("OK") ) )
+				app.OpenDocument( Path.Combine(Dir, "missing.txt") );
+			app.OpenDocument( Path.Combine(Dir, ".", "b.txt") );
+			Assert.Equal( "write \"beta\" 1 1", Take(DisplayLog).Last() );
+			Assert.Equal( 2, app.Documents.Count );
 
 			Click( app, "Braille", "Use Braille" );
 			Assert.Equal( new[]{ "clear", "detach" }, Take(DisplayLog) );
 			Assert.False( app.MainForm.UsingBraille || NbsEngine.Instance.IsAttached );
-			app.ActiveDocument.Editor.IsDirty = false;
-			Stop( app );
+			using( new ModalAnswerer( ModalAnswerer.Click("No") ) )
+				Stop( app );
 		}
 
 		static string Caret( ITextEditor editor )

@@ -84,13 +84,17 @@ namespace Sgry.TelnoRix.Tests
 			Assert.Equal( new byte[]{ 0xEF, 0xBB, 0xBF }.Concat(Encoding.UTF8.GetBytes("日本語\nabc\nx")), File.ReadAllBytes(utf8Path) );
 			Assert.Equal( "utf8.txt - AiBEdit", app.MainForm.Text );
 
-			// changed by another program: the question on activation reloads it
+			// changed by another program while changed here and not active: the questions on
+			// activation reload it
+			doc.Editor.Replace( "y" );
+			app.CreateUntitledDocument();
 			File.WriteAllText( utf8Path, "新しい\r\n", new UTF8Encoding(true) );
 			File.SetLastWriteTime( utf8Path, DateTime.Now.AddMinutes(1) );
-			using( var answers = new ModalAnswerer( ModalAnswerer.Click("Yes") ) )
+			using( var answers = new ModalAnswerer( ModalAnswerer.Click("Yes"), ModalAnswerer.Click("Yes") ) )
 			{
 				Call( app.MainForm, "OnActivated", EventArgs.Empty );
-				Assert.Equal( "utf8.txt was modified by other program. Reload file?", answers.Messages.Single() );
+				Assert.Equal( new[]{ "utf8.txt was modified by other program. Reload file?",
+					"utf8.txt was changed. Are you sure to discard changes?" }, answers.Messages );
 			}
 			Assert.Equal( "新しい\n", doc.Editor.Text );
 			Assert.False( doc.IsModified );
@@ -137,10 +141,14 @@ namespace Sgry.TelnoRix.Tests
 			using( new ModalAnswerer( ModalAnswerer.Click("Cancel") ) )
 				app.MainForm.Close();
 			Assert.Single( app.Documents );
-			using( new ModalAnswerer( ModalAnswerer.Click("No") ) )
+			app.CreateUntitledDocument();
+			app.ActiveDocument.Editor.Replace( "y" );
+			// the active one is not saved; the other one is saved with its own text
+			using( new ModalAnswerer( ModalAnswerer.Click("No"), ModalAnswerer.Click("Yes"), ModalAnswerer.ChooseFile(Path.Combine(dir, "u1.txt")) ) )
 				app.MainForm.Close();
 			Assert.Empty( app.Documents );
-			Assert.Equal( new[]{ "a.txt" }, Directory.GetFiles(dir).Select(Path.GetFileName) );
+			Assert.Equal( new[]{ "a.txt", "u1.txt" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n) );
+			Assert.Equal( "z", File.ReadAllText(Path.Combine(dir, "u1.txt")) );
 			Assert.True( File.Exists(Path.Combine(dir, "AiBEdit", "AiBEdit.ini")) );
 			app.Dispose();
 		}
@@ -203,6 +211,13 @@ namespace Sgry.TelnoRix.Tests
 			Assert.Equal( new[]{ "b.rb", "Untitled1" }, app.Documents.Select(d => d.DisplayName).OrderBy(n => n) );
 			Call( form.TabControl, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 3, 3, 0) );
 			Assert.Equal( "b.rb Java", state() );
+			CtrlTab( form, 1, false );
+			Assert.Equal( "Untitled1 Text", state() );
+			// numbered in order after a close, and whole from the eleventh on
+			for( int i = 0; i < 9; i++ )
+				app.CreateUntitledDocument();
+			Assert.Equal( new[]{ "&0 b.rb", "&1 Untitled1", "&10 Untitled10" },
+						  form.WindowMenu.MenuItems.Cast<MenuItem>().Skip(4).Select(mi => mi.Text).Where((t, i) => i < 2 || i == 10) );
 			Stop( app );
 		}
 

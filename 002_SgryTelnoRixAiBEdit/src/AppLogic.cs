@@ -285,11 +285,12 @@ namespace Sgry.TelnoRix.AiBEdit
 
 		#region Document Switching
 		/// <summary>
-		/// Kept as the start counterpart of EndSwitchingDocument; no state needs preparing before
-		/// cycling.
+		/// Starts cycling from the active document, which a tab click or the Window menu may have
+		/// changed since the last switch.
 		/// </summary>
 		public void BeginSwitchingDocument()
 		{
+			_SwitchingDocument_Index = _Documents.IndexOf( _ActiveDocument );
 		}
 
 		public void EndSwitchingDocument()
@@ -350,12 +351,12 @@ namespace Sgry.TelnoRix.AiBEdit
 		#endregion
 
 		#region Util
-		DialogResult ConfirmDiscardChanges()
+		DialogResult ConfirmDiscardChanges( Document doc )
 		{
 			string format = Localizer.TryGetString( "AiBEditForm.Msg_DiscardChanges",
 													"{0} was changed. Are you sure to discard changes?" );
 			return NbsMessageBox.Show( _MainForm,
-										string.Format(format, ActiveDocument.FileName),
+										string.Format(format, doc.FileName),
 										MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation );
 		}
 		#endregion
@@ -771,17 +772,18 @@ namespace Sgry.TelnoRix.AiBEdit
 			// suppress braille display update
 			NbsEngine.Instance.BeginUpdate();
 
+			// fetch path string exactly formed with current case type of each character
+			//  ..so that false-detecting of update of editing file can be avoidable.
+			filePath = Utl.ReGetFilePath( filePath );
+
 			// if the document is already opended, just activate it
 			Document existingDoc = Utl.FindDocumentByPath( _Documents, filePath );
 			if( existingDoc != null )
 			{
 				DocViewMan_Activate( existingDoc );
+				NbsEngine.Instance.EndUpdate();
 				return true;
 			}
-
-			// fetch path string exactly formed with current case type of each character
-			//  ..so that false-detecting of update of editing file can be avoidable.
-			filePath = Utl.ReGetFilePath( filePath );
 
 			// fetch encoding
 			AppConfig.GetMruFileInfo( filePath, ref encoding, ref withBom, ref line, ref col );
@@ -804,6 +806,7 @@ namespace Sgry.TelnoRix.AiBEdit
 										   Path.GetFileName(filePath),
 										   ex );
 				doc.Dispose();
+				NbsEngine.Instance.EndUpdate();
 				return false;
 			}
 
@@ -844,13 +847,16 @@ namespace Sgry.TelnoRix.AiBEdit
 		#endregion
 		#region Doc SAVING
 		/// <summary>
-		/// A document with no path goes through Save As, which always saves the active document and
-		/// not necessarily the one passed in.
+		/// A document with no path is made the active one and goes through Save As, which saves the
+		/// active document.
 		/// </summary>
 		public bool SaveDocument( Document doc )
 		{
 			if( doc.Path == null )
+			{
+				DocViewMan_Activate( doc );
 				return SaveDocumentAs();
+			}
 			else if( doc.IsModified == false )
 				return true;
 
@@ -986,7 +992,7 @@ namespace Sgry.TelnoRix.AiBEdit
 
 			if( doc.IsModified )
 			{
-				DialogResult result = ConfirmDiscardChanges();
+				DialogResult result = ConfirmDiscardChanges( doc );
 				if( result != DialogResult.Yes )
 					return false;
 				// The user agreed to discard, so the flag is cleared before reloading.
@@ -1101,8 +1107,7 @@ namespace Sgry.TelnoRix.AiBEdit
 			wndMenuItem.Tag = doc;
 			wndMenuItem.Click += new EventHandler( DocMenu_Click );
 			// The window menu holds four fixed items before the document entries, so the first
-			// document gets "&0". The number is taken from the menu count at add time and is never
-			// renumbered after a close.
+			// document gets "&0". The number is the entry's place; a close renumbers the rest.
 			wndMenuItem.Text = string.Format( "&{0} {1}", visMenuItemCount - 4, doc.ToString() );
 			_MainForm.WindowMenu.MenuItems.Add( wndMenuItem );
 
@@ -1143,10 +1148,7 @@ namespace Sgry.TelnoRix.AiBEdit
 		{
 			// update child window title
 			MyMenuItem mi = Utl.FindWindowMenuItem( _MainForm, doc );
-			// The first three characters are the accelerator prefix written by DocViewMan_Add ("&0
-			// "), so this assumes single-digit numbering; from the eleventh document on, the
-			// prefix is four characters and part of the number ends up in the name.
-			mi.Text = mi.Text.Substring( 0, 3 ) + doc.ToString();
+			mi.Text = string.Format( "&{0} {1}", mi.Index - 4, doc.ToString() );
 
 			// update tab window
 			_MainForm.TabControl.Invalidate();
@@ -1186,6 +1188,8 @@ namespace Sgry.TelnoRix.AiBEdit
 
 			// remove it from registered documents
 			_Documents.Remove( doc );
+			foreach( Document other in _Documents )
+				DocViewMan_UpdateUI( other );
 		}
 
 		/// <summary>
