@@ -4,6 +4,7 @@
 // caret from the anchor: the caret is taken at the end of the selection.
 using System;
 using System.Windows.Forms;
+using Sgry.TelnoRix.Gui;
 
 namespace Sgry
 {
@@ -35,18 +36,12 @@ namespace Sgry
 
 		public override int GetLineCount( IntPtr hWnd )
 		{
-			return Math.Max( Box( hWnd ).Lines.Length, 1 );
+			return LineUtl.GetLineCount( Box( hWnd ).Text );
 		}
 
 		public override int GetLineIndexFromCharIndex( IntPtr hWnd, int charIndex )
 		{
-			int lineIndex = 0;
-			while( lineIndex + 1 < GetLineCount( hWnd )
-			 && GetLineHeadIndex( hWnd, lineIndex + 1 ) <= charIndex )
-			{
-				lineIndex++;
-			}
-			return lineIndex;
+			return LineUtl.GetLineIndexFromCharIndex( Box( hWnd ).Text, charIndex );
 		}
 
 		public override void GetSelection( IntPtr hWnd, out int start, out int end )
@@ -65,7 +60,7 @@ namespace Sgry
 		/// </summary>
 		public override int GetLineHeadIndex( IntPtr hWnd, int lineIndex )
 		{
-			return Box( hWnd ).GetFirstCharIndexFromLine( lineIndex );
+			return LineUtl.GetLineHeadIndex( Box( hWnd ).Text, lineIndex );
 		}
 
 		public override int GetLineLength( IntPtr hWnd, int lineIndex )
