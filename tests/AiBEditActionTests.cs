@@ -294,6 +294,13 @@ namespace Sgry.TelnoRix.Tests
 			NbsEngine.Instance.UpdateDisplay();
 			Assert.Equal( "write \"abcdef\" 7 7", Take(DisplayLog).Last() );
 			Assert.Equal( "0 6", Caret(editor) );
+			app.MainForm.Bounds = Screen.PrimaryScreen.Bounds; // on top, under the pointer, which has the X focus
+			app.MainForm.BringToFront();
+			File.AppendAllText( keys, "down\n" ); // replayed as a key press through the X display
+			NbsEngine.Instance.UpdateDisplay();
+			for( DateTime end = DateTime.Now.AddSeconds( 5 ); Caret(editor) == "0 6" && DateTime.Now < end; )
+				Application.DoEvents();
+			Assert.Equal( "1 6", Caret(editor) );
 			Stop( app );
 		}
 

@@ -20,6 +20,8 @@
  *   next, prev  the line-shift keys
  *   up, down, left, right
  *   winpin N    a WinPin key with code N
+ *   vk N        another key with code N (sent with N in both wParam and lParam; NbsEngine takes
+ *               such a key's code from lParam)
  * As the device reports its keys when its driver next talks to it, after each write or clear is
  * logged the presses not yet sent (the stand-in remembers how far it has read) are sent one after
  * the other to the owner window given to PinCtrlInit, through SendMessageW of the user32 stand-in
@@ -125,6 +127,8 @@ static void SendKeys( void )
 			sendMessage( _Owner, WM_KEYDOWN, n, 0 ); /* lparam 0: key down and up */
 		else if( sscanf( line, "winpin %d", &n ) == 1 )
 			sendMessage( _Owner, WM_WINPIN_KEY, n, 0 );
+		else if( sscanf( line, "vk %d", &n ) == 1 )
+			sendMessage( _Owner, WM_KEYDOWN, n, n );
 	}
 	_SendingKeys = 0;
 }

@@ -11,9 +11,21 @@
  * one of these windows calls its class's procedure at once and returns its result, as Windows does
  * for a window of the calling thread (this is how the driver stand-in, PinCtrl.c, sends the braille
  * display's keys); any other window answers 0.
+ *
+ * keybd_event, which the braillers call to replay a display key as a real key press, hands the key
+ * to the program's X display (DISPLAY, opened at the first call) through the XTest extension, so
+ * that the focused window gets it as from the keyboard, as it does from Windows' input queue. Only
+ * the codes a replayed key can carry are mapped: the arrows, Home, End, PageUp, PageDown, Return,
+ * BackSpace, Tab, Escape, Delete, space, digits and letters (typed in lower case); any other code,
+ * or no display, does nothing.
  */
 #include <stdint.h>
 #include <string.h>
+#define Window XWindow /* Xlib's window type, kept apart from this file's windows */
+#include <X11/Xlib.h>
+#include <X11/keysym.h>
+#include <X11/extensions/XTest.h>
+#undef Window
 #include "utf16.h"
 
 #define MAX_CLASSES 16
@@ -116,7 +128,41 @@ intptr_t SendMessageW( void* hWnd, int msg, intptr_t wParam, intptr_t lParam )
 }
 
 short GetKeyState( int keyCode ) { return 0; }
-void keybd_event( unsigned char vk, unsigned char scanCode, unsigned int flags, void* extraInfo ) {}
+
+/* Returns the X keysym of a virtual-key code that a replayed key can carry, or NoSymbol. */
+static KeySym VirtualKeyToKeySym( unsigned char vk )
+{
+	static const unsigned char codes[] = {
+		0x25, 0x26, 0x27, 0x28, 0x24, 0x23, 0x21, 0x22, 0x0D, 0x08, 0x09, 0x1B, 0x2E, 0x20 };
+	static const KeySym keySyms[] = {
+		XK_Left, XK_Up, XK_Right, XK_Down, XK_Home, XK_End, XK_Prior, XK_Next,
+		XK_Return, XK_BackSpace, XK_Tab, XK_Escape, XK_Delete, XK_space };
+	int i;
+	for( i = 0; i < (int)sizeof(codes); i++ )
+	{
+		if( codes[i] == vk )
+			return keySyms[i];
+	}
+	if( '0' <= vk && vk <= '9' )
+		return XK_0 + (vk - '0');
+	if( 'A' <= vk && vk <= 'Z' )
+		return XK_a + (vk - 'A');
+	return NoSymbol;
+}
+
+void keybd_event( unsigned char vk, unsigned char scanCode, unsigned int flags, void* extraInfo )
+{
+	static Display* display;
+	KeySym keySym = VirtualKeyToKeySym( vk );
+	KeyCode keyCode;
+	if( keySym == NoSymbol || (display == NULL && (display = XOpenDisplay( NULL )) == NULL) )
+		return;
+	keyCode = XKeysymToKeycode( display, keySym );
+	if( keyCode == 0 )
+		return;
+	XTestFakeKeyEvent( display, keyCode, (flags & 0x0002) == 0, CurrentTime ); /* KEYEVENTF_KEYUP */
+	XFlush( display );
+}
 int MessageBeep( unsigned int type ) { return 0; }
 int ShowWindow( void* hWnd, int command ) { return 0; }
 void* GetParent( void* hWnd ) { return NULL; }
