@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -36,7 +37,7 @@ namespace Sgry.TelnoRix.Tests
 			using( var listViewBrailler = new ListViewBrailler() )
 			{
 				var button = new Button{ Text = "&Open file" };
-				var combo = new ComboBox{ Top = 30 };
+				var combo = new ComboBox{ Top = 30, DropDownStyle = ComboBoxStyle.DropDownList };
 				combo.Items.AddRange( new object[]{ "red", "green" } );
 				var list = new ListBox{ Top = 60 };
 				list.Items.AddRange( new object[]{ "one", "two", "three" } );
@@ -59,13 +60,24 @@ namespace Sgry.TelnoRix.Tests
 				FocusOn( button );
 				Assert.Equal( "write \"open file\" 1 1", LastLine() );
 
+				// a position touched in one item is not kept for a shorter one
+				string keys = Path.Combine( Dir, "keys.txt" );
+				Environment.SetEnvironmentVariable( "PINCTRL_KEYS", keys );
 				FocusOn( combo );
 				combo.SelectedIndex = 1;
 				Assert.Equal( "write \"green\" 1 1", LastLine() );
+				File.WriteAllText( keys, "touch 4\n" );
+				NbsEngine.Instance.UpdateDisplay();
+				Assert.Equal( "write \"green\" 5 5", LastLine() );
+				combo.SelectedIndex = 0;
+				Assert.Equal( "write \"red\" 1 1", LastLine() );
 
 				list.SelectedIndex = 2;
 				FocusOn( list );
 				Assert.Equal( "write \"three\" 1 1", LastLine() );
+				File.AppendAllText( keys, "touch 4\n" );
+				NbsEngine.Instance.UpdateDisplay();
+				Assert.Equal( "write \"three\" 5 5", LastLine() );
 				list.SelectedIndex = 1;
 				Assert.Equal( "write \"two\" 1 1", LastLine() );
 

@@ -25,13 +25,13 @@ namespace Sgry.TelnoRix.AT
 		protected override void InstallSpecialEventHandlers( ComboBox control )
 		{
 			control.TextChanged += ComboBox_EventInvoked;
-			control.SelectedIndexChanged += ComboBox_EventInvoked;
+			control.SelectedIndexChanged += ComboBox_SelectedIndexChanged;
 		}
 
 		protected override void UninstallSpecialEventHandlers( ComboBox control )
 		{
 			control.TextChanged -= ComboBox_EventInvoked;
-			control.SelectedIndexChanged -= ComboBox_EventInvoked;
+			control.SelectedIndexChanged -= ComboBox_SelectedIndexChanged;
 		}
 
 		protected override void GetSelectionRange( out int begin, out int end )
@@ -98,6 +98,15 @@ namespace Sgry.TelnoRix.AT
 				return;
 			}
 			UpdateDisplay();
+		}
+
+		/// <summary>
+		/// Another item starts at byte 0: the touched position was in the old one.
+		/// </summary>
+		void ComboBox_SelectedIndexChanged( object sender, EventArgs e )
+		{
+			_CaretByteIndex = 0;
+			ComboBox_EventInvoked( sender, e );
 		}
 	}
 }

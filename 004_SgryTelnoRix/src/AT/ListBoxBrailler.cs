@@ -99,6 +99,7 @@ namespace Sgry.TelnoRix.AT
 			{
 				return;
 			}
+			_CaretByteIndex = 0; // another item: the touched position was in the old one
 			UpdateDisplay();
 		}
 		#endregion
