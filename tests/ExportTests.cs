@@ -72,7 +72,7 @@ namespace Sgry.TelnoRix.Tests
 			var stored = new BrlCvtParam{ maxColumn = 30, maxLine = 20, usePageNum = 1, startPageNum = 3,
 				alnumCharType = AlnumCharType.NABCC, jaCharType = JaCharType.SixDots, tenjiMode = TenjiMode.KanaTenji };
 			AppConfig.BrlCvtParams[FileFormat.Base] = stored;
-			string focused = null;
+			string focused = null, cancelFocused = null;
 			using( var dlg = new ExportFileDialog() )
 			{
 				using( var answers = new ModalAnswerer(
@@ -86,7 +86,13 @@ namespace Sgry.TelnoRix.Tests
 					ModalAnswerer.Click( "OK" ),
 					f => { focused = f.ActiveControl.Name; Find( f, "_CplEdit" ).Text = "45"; ModalAnswerer.Click( "OK" )( f ); },
 					ClickOption,
-					f => { Find( f, "_CplEdit" ).Text = "15"; ModalAnswerer.Click( "Cancel" )( f ); },
+					f => {
+						f.ActiveControl = Find( f, "_CplEdit" ); // out of range; a click on Cancel takes the focus
+						f.ActiveControl.Text = "50";
+						Find( f, "_CancelButton" ).Focus();
+						cancelFocused = f.ActiveControl.Name;
+						ModalAnswerer.Click( "Cancel" )( f );
+					},
 					ModalAnswerer.Click( "Cancel" ) ) )
 				{
 					dlg.ShowDialog();
@@ -94,6 +100,7 @@ namespace Sgry.TelnoRix.Tests
 				}
 			}
 			Assert.Equal( "_CplEdit", focused );
+			Assert.Equal( "_CancelButton", cancelFocused );
 			stored.maxColumn = 45;
 			Assert.Equal( stored, AppConfig.BrlCvtParams[FileFormat.Base] );
 			Assert.Equal( BrlCvtParam.Default, AppConfig.BrlCvtParams[FileFormat.NabCC] );

@@ -475,6 +475,7 @@ namespace Sgry.TelnoRix.AiBEdit
 			this._CancelButton.TabIndex = 8;
 			this._CancelButton.Text = "Cancel";
 			this._CancelButton.UseVisualStyleBackColor = true;
+			this._CancelButton.CausesValidation = false;
 			//
 			// ExportFileOptionDialog
 			//
