@@ -41,15 +41,20 @@ namespace Sgry.TelnoRix.Tests
 		[Fact]
 		public void UnreadableFileIsReportedAndAnUntitledDocumentOpens()
 		{
-			string path = Path.Combine( UseNewConfigFolder(), "missing.txt" );
+			string dir = UseNewConfigFolder();
 			AppLogic app;
 			using( var answers = new ModalAnswerer( ModalAnswerer.Click("OK") ) )
 			{
-				app = StartApp( 0, 0, path );
+				app = StartApp( 0, 0, Path.Combine(dir, "missing.txt") );
 				Assert.StartsWith( "Failed to open file \"missing.txt\".", answers.Messages.Single() );
 			}
 			Assert.Equal( "Untitled1", app.ActiveDocument.ToString() );
 			Assert.Equal( "Untitled1 - AiBEdit", app.MainForm.Text );
+			using( var answers = new ModalAnswerer( ModalAnswerer.Click("OK") ) ) // a folder cannot be read as a file
+			{
+				Assert.False( app.OpenDocument( dir ) );
+				Assert.StartsWith( "Failed to open file", answers.Messages.Single() );
+			}
 			Stop( app );
 		}
 

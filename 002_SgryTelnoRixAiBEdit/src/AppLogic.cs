@@ -800,13 +800,13 @@ namespace Sgry.TelnoRix.AiBEdit
 				doc.SetCaretIndex( line, col );
 				doc.Editor.ScrollToCaret();
 			}
-			catch( IOException ex )
+			catch( Exception ex ) when( ex is IOException || ex is UnauthorizedAccessException )
 			{
+				NbsEngine.Instance.EndUpdate();
 				Utl.AlertFailedToOpenFile( _MainForm,
 										   Path.GetFileName(filePath),
 										   ex );
 				doc.Dispose();
-				NbsEngine.Instance.EndUpdate();
 				return false;
 			}
 
