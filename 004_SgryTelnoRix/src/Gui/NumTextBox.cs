@@ -37,6 +37,18 @@ namespace Sgry.TelnoRix.Gui
 			base.OnKeyPress( e );
 		}
 
+		/// <summary>
+		/// Under Mono, a validation refused by ValidateChildren (a dialog's OK) leaves and enters
+		/// the box again while it keeps the focus, with no GotFocus; it is raised here, so that
+		/// what follows the focus (the braillers) takes the box back.
+		/// </summary>
+		protected override void OnEnter( EventArgs e )
+		{
+			base.OnEnter( e );
+			if( Focused )
+				OnGotFocus( e );
+		}
+
 		protected override void OnValidating( CancelEventArgs e )
 		{
 			int value;
