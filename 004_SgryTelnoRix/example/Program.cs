@@ -24,6 +24,7 @@ namespace Sgry.TelnoRix.Compilation
 				NbsEngine.Instance.DeviceConfig.Device = BrailleDevice.FromID( int.Parse(args[0].Substring(9)) );
 				NbsEngine.Instance.AttachToServer();
 				NbsEngine.Instance.Lock();
+				AppDomain.CurrentDomain.ProcessExit += delegate { NbsEngine.Dispose(); }; // detaches it at the end, on every return
 				args = args.Skip( 1 ).ToArray();
 			}
 			if( args.Length == 0 || (args[0] != "csc" && args[0] != "javac") )
