@@ -23,8 +23,9 @@
  *   vk N        another key with code N (sent with N in both wParam and lParam; NbsEngine takes
  *               such a key's code from lParam)
  * As the device reports its keys when its driver next talks to it, after each write or clear is
- * logged the presses not yet sent (the stand-in remembers how far it has read) are sent one after
- * the other to the owner window given to PinCtrlInit, through SendMessageW of the user32 stand-in
+ * logged the presses not yet sent (the stand-in remembers how far it has read, and starts anew
+ * when PINCTRL_KEYS names another file) are sent one after the other to the owner window given to
+ * PinCtrlInit, through SendMessageW of the user32 stand-in
  * in this library's folder, on the caller's thread, as the messages NbsEngine's message sink reads.
  * None is sent while one is being handled (its handler writes to the display again).
  */
@@ -47,6 +48,7 @@ static int _PinStatus;
 static int _TenyakuMode;
 static int _TenyakuMaxCol = 32;
 static void* _Owner;
+static char _KeysPath[4096];
 static long _KeysRead;
 static int _SendingKeys;
 
@@ -105,6 +107,11 @@ static void SendKeys( void )
 	int n;
 	if( _SendingKeys || path == NULL || path[0] == '\0' || (sendMessage = GetSendMessage()) == NULL )
 		return;
+	if( strcmp( path, _KeysPath ) != 0 )
+	{
+		snprintf( _KeysPath, sizeof(_KeysPath), "%s", path );
+		_KeysRead = 0;
+	}
 	_SendingKeys = 1;
 	while( (keys = fopen( path, "r" )) != NULL )
 	{
