@@ -296,6 +296,7 @@ namespace Sgry.TelnoRix.Tests
 			Assert.Equal( "0 6", Caret(editor) );
 			app.MainForm.Bounds = Screen.PrimaryScreen.Bounds; // on top, under the pointer, which has the X focus
 			app.MainForm.BringToFront();
+			Application.DoEvents(); // sends the move to the X server before the key
 			File.AppendAllText( keys, "down\n" ); // replayed as a key press through the X display
 			NbsEngine.Instance.UpdateDisplay();
 			for( DateTime end = DateTime.Now.AddSeconds( 5 ); Caret(editor) == "0 6" && DateTime.Now < end; )
