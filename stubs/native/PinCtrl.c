@@ -25,8 +25,8 @@
  * As the device reports its keys when its driver next talks to it, after each write or clear is
  * logged the presses not yet sent (the stand-in remembers how far it has read, and starts anew
  * when PINCTRL_KEYS names another file) are sent one after the other to the owner window given to
- * PinCtrlInit, through SendMessageW of the user32 stand-in
- * in this library's folder, on the caller's thread, as the messages NbsEngine's message sink reads.
+ * PinCtrlInit, through SendMessageW of the user32 stand-in in this library's folder, on the
+ * caller's thread, as the messages NbsEngine's message sink reads.
  * None is sent while one is being handled (its handler writes to the display again).
  */
 #define _GNU_SOURCE

@@ -163,6 +163,7 @@ void keybd_event( unsigned char vk, unsigned char scanCode, unsigned int flags, 
 	XTestFakeKeyEvent( display, keyCode, (flags & 0x0002) == 0, CurrentTime ); /* KEYEVENTF_KEYUP */
 	XFlush( display );
 }
+
 int MessageBeep( unsigned int type ) { return 0; }
 int ShowWindow( void* hWnd, int command ) { return 0; }
 void* GetParent( void* hWnd ) { return NULL; }
