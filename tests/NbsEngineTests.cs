@@ -32,6 +32,10 @@ namespace Sgry.TelnoRix.Tests
 
 			Assert.False( engine.IsAttached );
 			Assert.Equal( new[]{ "write \"aあb\" 2 " + (2 + width), "clear", "detach" }, ReadLog(DisplayLog) );
+
+			// a new engine after Dispose attaches again
+			NbsEngine.Dispose();
+			Assert.True( Attach( false ).IsAttached );
 		}
 
 		[Fact]

@@ -5,9 +5,9 @@
  * happens: message result 0, no parent, no caret, no key down, no beep.
  *
  * Only window classes and windows are kept: RegisterClassW remembers a class name and its window
- * procedure (registered again, the class keeps its atom and takes the new procedure, so a new
- * NbsEngine after Dispose gets its sink; Windows would refuse), CreateWindowEx gives a distinct
- * handle for a registered class (0 for an unknown one) and DestroyWindow frees it. SendMessageW to
+ * procedure (a name already registered is refused, as Windows does), UnregisterClassW forgets it
+ * (refused while a window of the class is left), CreateWindowEx gives a distinct handle for a
+ * registered class (0 for an unknown one) and DestroyWindow frees it. SendMessageW to
  * one of these windows calls its class's procedure at once and returns its result, as Windows does
  * for a window of the calling thread (this is how the driver stand-in, PinCtrl.c, sends the braille
  * display's keys); any other window answers 0.
@@ -62,7 +62,7 @@ static int FindClass( const char* name )
 	int i;
 	for( i = 0; name != NULL && i < _ClassCount; i++ )
 	{
-		if( strcmp( _ClassNames[i], name ) == 0 )
+		if( _ClassNames[i] != NULL && strcmp( _ClassNames[i], name ) == 0 )
 			return i;
 	}
 	return -1;
@@ -72,17 +72,38 @@ static int FindClass( const char* name )
 unsigned short RegisterClassW( const WNDCLASSW* wndClass )
 {
 	char* name = Utf16ToUtf8( wndClass->className );
-	int index = FindClass( name );
-	if( 0 <= index )
-		_ClassProcs[index] = wndClass->wndProc;
-	if( 0 <= index || name == NULL || _ClassCount == MAX_CLASSES )
+	int index = 0;
+	while( index < _ClassCount && _ClassNames[index] != NULL )
+		index++;
+	if( name == NULL || 0 <= FindClass( name ) || index == MAX_CLASSES )
 	{
 		free( name );
-		return (0 <= index) ? (unsigned short)(0xC000 + index) : 0;
+		return 0;
 	}
-	_ClassNames[_ClassCount] = name;
-	_ClassProcs[_ClassCount] = wndClass->wndProc;
-	return (unsigned short)(0xC000 + _ClassCount++);
+	if( index == _ClassCount )
+		_ClassCount++;
+	_ClassNames[index] = name;
+	_ClassProcs[index] = wndClass->wndProc;
+	return (unsigned short)(0xC000 + index);
+}
+
+/* Returns nonzero on success; its place is taken by the next class registered. */
+int UnregisterClassW( const unsigned short* className, void* instance )
+{
+	char* name = Utf16ToUtf8( className );
+	int index = FindClass( name );
+	Window* window;
+	free( name );
+	for( window = _Windows; window != NULL; window = window->next )
+	{
+		if( window->classIndex == index )
+			return 0;
+	}
+	if( index < 0 )
+		return 0;
+	free( _ClassNames[index] );
+	_ClassNames[index] = NULL;
+	return 1;
 }
 
 /* Imported under this name with the default (ANSI) char set: the class name comes as UTF-8. */
@@ -168,6 +189,7 @@ int MessageBeep( unsigned int type ) { return 0; }
 int ShowWindow( void* hWnd, int command ) { return 0; }
 void* GetParent( void* hWnd ) { return NULL; }
 int GetWindowRect( void* hWnd, void* rect ) { return 0; }
+int GetClientRect( void* hWnd, void* rect ) { return 0; }
 int GetCaretPos( void* point ) { return 0; }
 int SetCaretPos( int x, int y ) { return 0; }
 intptr_t GetWindowLongW( void* hWnd, int index ) { return 0; }

@@ -525,7 +525,10 @@ namespace Sgry.TelnoRix.AT
 				// attach
 				retValue = NbsEngine.PinCtrlWinPinAttach();
 				if( retValue == 0 )
+				{
+					PinCtrlEnd(); // the driver session that init started
 					throw new AttachFailedException( 65522 );
+				}
 			}
 			catch( AttachFailedException ex )
 			{
@@ -1089,6 +1092,9 @@ namespace Sgry.TelnoRix.AT
 			
 			[DllImport("user32")]
 			private static extern int DestroyWindow( IntPtr hWnd );
+
+			[DllImport("user32", EntryPoint = "UnregisterClassW")]
+			private static extern int UnregisterClass( [MarshalAs(UnmanagedType.LPWStr)] string className, IntPtr instance );
 			#endregion
 
 			public IntPtr Handle
@@ -1164,8 +1170,9 @@ namespace Sgry.TelnoRix.AT
 
 			public void Dispose()
 			{
-				// Only the window is destroyed. The window class stays registered.
+				// The window class goes with the window, so a new engine can register it again.
 				DestroyWindow( _Handle );
+				UnregisterClass( "NbsEngine_CSharp_MessageSink", IntPtr.Zero );
 			}
 
 			private IntPtr MessageSinkWindowProc(
