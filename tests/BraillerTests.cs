@@ -136,6 +136,38 @@ namespace Sgry.TelnoRix.Tests
 		}
 
 		[Fact]
+		public void TextBoxBraillerRedrawsAfterEnterAndShiftsToThePreviousLinesEnd()
+		{
+			Attach( true );
+			using( var form = new Form() )
+			using( var brailler = new TextBoxBrailler() )
+			{
+				var box = new TextBox{ Multiline = true, AcceptsReturn = true, Height = 100, Text = "abc\r\nde" };
+				form.Controls.Add( box );
+				brailler.Init();
+				brailler.Add( box );
+				form.Show();
+				FocusOn( box );
+				box.Select( 7, 0 );
+				box.Text = "abc\r\nde\r\n"; // Enter at the end, then its key's release
+				box.Select( 9, 0 );
+				AiBEditTestUtl.Call( box, "OnKeyUp", new KeyEventArgs(Keys.Return) );
+				Assert.Equal( "write \"\" 1 1", LastLine() );
+
+				string keys = Path.Combine( Dir, "keys.txt" );
+				Environment.SetEnvironmentVariable( "PINCTRL_KEYS", keys );
+				File.WriteAllText( keys, "prev\nprev\n" );
+				NbsEngine.Instance.UpdateDisplay();
+				Assert.Equal( 3, box.SelectionStart ); // after "abc", before its line break
+				Assert.Equal( "write \"abc\" 4 4", LastLine() );
+
+				// a column past a line's end stops before its "\r\n"
+				var editUtl = (Sgry.EditUtl)typeof( TextBoxBrailler ).GetField( "NativeApi", BindingFlags.NonPublic | BindingFlags.Static ).GetValue( null );
+				Assert.Equal( 3, editUtl.GetCharIndexFromLineColumnIndex( box.Handle, 0, 10 ) );
+			}
+		}
+
+		[Fact]
 		public void MessageBoxShowsItsTextOnTheDisplayAndSpeaksIt()
 		{
 			Environment.SetEnvironmentVariable( "AIB_SPEECH_LOG", SpeechLog );

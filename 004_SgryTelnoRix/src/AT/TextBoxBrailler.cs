@@ -39,7 +39,7 @@ namespace Sgry.TelnoRix.AT
 
 				// handle printable chars
 				char c = (char)(int)e.KeyCode;
-				if( Char.IsControl( c ) && c != '\\' && c != '|' )
+				if( Char.IsControl( c ) && c != '\\' && c != '|' && key != Keys.Tab && key != Keys.Return )
 				{
 					return; // this block is required to handle '\' and '|' as a printable chars
 				}
@@ -184,7 +184,7 @@ namespace Sgry.TelnoRix.AT
 				if( curLineIndex != 0 )
 				{   // カレット行が先頭行じゃなかったら
 					int prevLineLength = NativeApi.GetLineLength( _ActiveControl.Handle, curLineIndex - 1 );
-					NativeApi.SetCaretIndex( _ActiveControl.Handle, curLineIndex - 1, prevLineLength-1 );
+					NativeApi.SetCaretIndex( _ActiveControl.Handle, curLineIndex - 1, prevLineLength );
 				}
 				else
 				{   // カレット行が先頭行だったら, テキストの先頭へ移動

@@ -55,7 +55,7 @@ namespace Sgry
 		}
 		/// <summary>
 		/// Fields stay in Win32 RECT order because the struct's address goes straight to
-		/// GetWindowRect.
+		/// GetWindowRect and GetClientRect.
 		/// </summary>
 		protected struct RECT {
 			public int left;
@@ -69,6 +69,9 @@ namespace Sgry
 
 		[DllImport( "user32", EntryPoint = "GetWindowRect" )]
 		protected static extern unsafe int GetWindowRect( IntPtr window, RECT* rect );
+
+		[DllImport( "user32", EntryPoint = "GetClientRect" )]
+		protected static extern unsafe int GetClientRect( IntPtr window, RECT* rect );
 
 		[DllImport( "user32", EntryPoint = "GetCaretPos" )]
 		static unsafe extern int GetCaretPos( POINT* outPos );
@@ -111,9 +114,8 @@ namespace Sgry
 		/// <returns>čŌ̍sԍ</returns>
 		public virtual unsafe int GetLastVisibleLine( IntPtr hWnd )
 		{
-			MessageBox.Show( "untested method GetLastVisibleLine was called. be carefull..." );
 			RECT rect;
-			GetWindowRect( hWnd, &rect );
+			GetClientRect( hWnd, &rect ); // client coordinates, as EM_CHARFROMPOS takes
 
 			// Ăʒu google: "Qq^Oȋ@\̎ random style"
 			int lastLineHead = GetCharIndexFromPosition( hWnd, new Point( 0, rect.bottom-1 ) );
@@ -217,11 +219,11 @@ namespace Sgry
 			{
 				// Ԃ璷߂Ȃ悤ɕ՗
 				charIndex = lineHead + columnIndex;
-				// The result is kept below the next line's head, so a long column never spills
-				// into the following line.
+				// The result is kept below the next line's head and at most at the line's end, so a
+				// long column never spills into the following line nor into a "\r\n".
 				if( nextLineIndex <= charIndex )
 				{
-					charIndex = nextLineIndex - 1;
+					charIndex = Math.Min( nextLineIndex - 1, lineHead + GetLineLength( hWnd, lineIndex ) );
 				}
 			}
 			else
@@ -306,7 +308,7 @@ namespace Sgry
 		/// </summary>
 		public virtual unsafe void Replace( IntPtr hWnd, string text )
 		{
-			fixed( char* textPtr = text.ToCharArray() )
+			fixed( char* textPtr = text )	// a string's characters end with a null, as the message needs
 			{	// replace and leave modified flag
 				// A wParam of 1 asks the control to make the replacement undoable.
 				SendMessage( hWnd, EM_REPLACESEL, (void*)1, textPtr );
@@ -503,9 +505,9 @@ namespace Sgry
 			int resWpos = SendMessage( hWnd, EM_POSFROMCHAR,
 				new IntPtr( charIndex ), IntPtr.Zero
 			).ToInt32();
-			// The reply carries x in the low word and y in the high word. Both are masked to
-			// unsigned 16-bit values.
-			return new Point( resWpos & 0xffff, resWpos >> 16 & 0xffff );
+			// The reply carries x in the low word and y in the high word, each a signed 16-bit
+			// value (negative above or left of the view, -1 for both past the end).
+			return new Point( (short)resWpos, (short)(resWpos >> 16) );
 		}
 
 		#endregion
