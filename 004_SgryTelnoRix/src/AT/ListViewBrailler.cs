@@ -110,6 +110,11 @@ namespace Sgry.TelnoRix.AT
 		{
 			ListView listView = (ListView)sender;
 
+			// only the focused list's item is shown; another list's change waits for its focus
+			if( listView != _ActiveControl )
+			{
+				return;
+			}
 			// Events with an empty selection, such as the one between deselecting the old item and
 			// selecting the new one, are skipped so the display keeps showing an item.
 			if( listView.SelectedItems.Count == 0 )
