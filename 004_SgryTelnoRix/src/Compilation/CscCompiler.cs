@@ -19,9 +19,9 @@ namespace Sgry.TelnoRix.Compilation
 
 		public override bool Succeeded
 		{
-			// Success means no parsed error or warning line; a clean run that only prints warnings
-			// counts as not succeeded.
-			get{ return  _Results.Count == 0; }
+			// Success means a zero exit code and no parsed error or warning line; a clean run that
+			// only prints warnings counts as not succeeded.
+			get{ return  _ExitCode == 0 && _Results.Count == 0; }
 		}
 
 		public override bool Failed

@@ -84,10 +84,12 @@ namespace Sgry.TelnoRix.Compilation
 						// index past the end.
 						string symbolNameLine = log[i+1];
 						string[] symbolNameTerms = symbolNameLine.Split(':');
-						if( symbolNameTerms == null || symbolNameTerms.Length < 2 )
-							return;
-						string template = localizer.TryGetString( "ErrorListForm.Msg_CannotResolveSymbol", "{0} was not found." );
-						msg = string.Format( template, symbolNameTerms[1].Trim() );
+						// without a symbol name the message stays as javac gave it
+						if( symbolNameTerms != null && 2 <= symbolNameTerms.Length )
+						{
+							string template = localizer.TryGetString( "ErrorListForm.Msg_CannotResolveSymbol", "{0} was not found." );
+							msg = string.Format( template, symbolNameTerms[1].Trim() );
+						}
 					}
 
 					// Every matched line is recorded as an error, including warnings.
