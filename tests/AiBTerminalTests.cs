@@ -105,6 +105,18 @@ namespace Sgry.TelnoRix.Tests
 			Assert.True( WaitFor(() => _Form.OutputText.Contains("notebook\nnotes.txt\n")) );
 			Enter( "cat nosuchfile" );
 			Assert.True( WaitFor(() => _Form.OutputText.Contains("nosuchfile: No such file")) );
+
+			// text appended from another thread, caret kept, without touching the window from it
+			_Form.OutputWindow.SetSelection( 2, 2 );
+			Exception error = null;
+			Control.CheckForIllegalCrossThreadCalls = true;
+			var thread = new Thread( delegate() { try { _Form.AppendOutputText( "end\n" ); } catch( Exception ex ) { error = ex; } } );
+			thread.Start();
+			Assert.True( WaitFor(() => !thread.IsAlive) );
+			Control.CheckForIllegalCrossThreadCalls = false;
+			Assert.Null( error );
+			Assert.EndsWith( "end\n", _Form.OutputText );
+			Assert.Equal( 2, _Form.OutputWindow.GetCaretIndex() );
 		}
 
 		[Fact]

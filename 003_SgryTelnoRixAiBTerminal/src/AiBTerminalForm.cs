@@ -289,6 +289,12 @@ namespace Sgry.TelnoRix.AiBTerminal {
 		/// </summary>
 		public void AppendOutputText( string text )
 		{
+			// from another thread, the whole append is made on the UI thread, the caret's too
+			if( InvokeRequired ) {
+				Invoke( new AppendTextProc(AppendOutputText), text );
+				return;
+			}
+
 			// save caret position
 			int	caretStart = _OutputWindow.GetCaretIndex();
 
@@ -609,20 +615,21 @@ namespace Sgry.TelnoRix.AiBTerminal {
 		private void SaveToLogFile()
 		{
 			try {
-				SaveFileDialog dialog = new SaveFileDialog();
-				dialog.Filter = "Text Files (*.txt)|*.txt"
-								+"|All Files (*.*)|*.*";
-				dialog.DefaultExt = "txt";
-				DialogResult ret = dialog.ShowDialog( this );
-				if( ret != DialogResult.OK ) {
-					return;
-				}
+				using( SaveFileDialog dialog = new SaveFileDialog() ) {
+					dialog.Filter = "Text Files (*.txt)|*.txt"
+									+"|All Files (*.*)|*.*";
+					dialog.DefaultExt = "txt";
+					DialogResult ret = dialog.ShowDialog( this );
+					if( ret != DialogResult.OK ) {
+						return;
+					}
 
-				// The file is overwritten, not appended to. Any I/O error is shown in a message
-				// box.
-				StreamWriter output = new StreamWriter( dialog.FileName, false );
-				output.Write( _OutputWindow.Text );
-				output.Close();
+					// The file is overwritten, not appended to, and closed on an error too. Any
+					// I/O error is shown in a message box.
+					using( StreamWriter output = new StreamWriter( dialog.FileName, false ) ) {
+						output.Write( _OutputWindow.Text );
+					}
+				}
 			} catch( Exception ex ) {
 				string formatMsg = AppLogic.Localizer.TryGetString(
 									"AiBTerminalForm.Msg_FailedToWriteLog",
