@@ -56,6 +56,14 @@ namespace Sgry.TelnoRix.Tests
 					dlg.ConversionParam = param;
 					Assert.Equal( param, dlg.ConversionParam );
 				}
+				// each English item gives the code it names
+				var english = (ComboBox)Find( dlg, "_EnglishCharTypeCombo" );
+				Assert.Equal( new[]{ AlnumCharType.JohoNatural, AlnumCharType.JohoSmall, AlnumCharType.JohoLarge,
+					AlnumCharType.Grade1, AlnumCharType.Grade2, AlnumCharType.NABCC }, english.Items.Cast<object>().Select( delegate( object item )
+				{
+					english.SelectedItem = item;
+					return dlg.ConversionParam.alnumCharType;
+				}).ToArray() );
 				Assert.Equal( new[]{ false, true, false, false }, Formats.Select( delegate( FileFormat format )
 				{
 					dlg.FileFormat = format;
@@ -156,7 +164,7 @@ namespace Sgry.TelnoRix.Tests
 			{
 				dlg.ShowDialog();
 			}
-			string[] expected = { "Characters per line, 32", "Lines per page, 18", "Use Page Number, not checked", "English characters, Komoji (Jouhou)" };
+			string[] expected = { "Characters per line, 32", "Lines per page, 18", "Use Page Number, not checked", "English characters, Grade 1" };
 			Assert.Equal( expected, ReadLog(SpeechLog).Select( l => l.Replace("jaws: speak ", "") ).Intersect(expected) );
 		}
 	}

@@ -101,16 +101,16 @@ namespace Sgry.TelnoRix.AiBEdit
 				// integer.
 				param.startPageNum = int.Parse( _FirstPageNumEdit.Text );
 
-				// Combo positions do not follow enum order: position 0 is JohoLarge and 4 is NABCC.
+				// Combo positions do not follow enum order: position 0 is JohoNatural and 3 is Grade1.
 				// Keep this in sync with SetConversionParam and the combo items.
 				switch( _EnglishCharTypeCombo.SelectedIndex )
 				{
-				case 1:		param.alnumCharType = AlnumCharType.Grade1;		break;
-				case 2:		param.alnumCharType = AlnumCharType.Grade2;	break;
-				case 3:		param.alnumCharType = AlnumCharType.JohoNatural;	break;
-				case 4:		param.alnumCharType = AlnumCharType.NABCC;	break;
-				case 5:		param.alnumCharType = AlnumCharType.JohoSmall;	break;
-				default:	param.alnumCharType = AlnumCharType.JohoLarge;	break;
+				case 1:		param.alnumCharType = AlnumCharType.JohoSmall;		break;
+				case 2:		param.alnumCharType = AlnumCharType.JohoLarge;	break;
+				case 3:		param.alnumCharType = AlnumCharType.Grade1;	break;
+				case 4:		param.alnumCharType = AlnumCharType.Grade2;	break;
+				case 5:		param.alnumCharType = AlnumCharType.NABCC;	break;
+				default:	param.alnumCharType = AlnumCharType.JohoNatural;	break;
 				}
 				// These two combos are cast straight to the enums, so item order must match the
 				// enum values.
@@ -135,13 +135,13 @@ namespace Sgry.TelnoRix.AiBEdit
 			_FirstPageNumEdit.Text = value.startPageNum.ToString();
 			switch( value.alnumCharType )
 			{
-			case AlnumCharType.Grade1:		_EnglishCharTypeCombo.SelectedIndex = 1;	break;
-			case AlnumCharType.Grade2:	_EnglishCharTypeCombo.SelectedIndex = 2;	break;
-			case AlnumCharType.JohoNatural:	_EnglishCharTypeCombo.SelectedIndex = 3;	break;
-			case AlnumCharType.NABCC:	_EnglishCharTypeCombo.SelectedIndex = 4;	break;
-			case AlnumCharType.JohoSmall:	_EnglishCharTypeCombo.SelectedIndex = 5;	break;
-			// Unlisted values, JohoLarge included, select position 0.
-			default: /* JohoLarge */			_EnglishCharTypeCombo.SelectedIndex = 0;	break;
+			case AlnumCharType.JohoSmall:		_EnglishCharTypeCombo.SelectedIndex = 1;	break;
+			case AlnumCharType.JohoLarge:	_EnglishCharTypeCombo.SelectedIndex = 2;	break;
+			case AlnumCharType.Grade1:	_EnglishCharTypeCombo.SelectedIndex = 3;	break;
+			case AlnumCharType.Grade2:	_EnglishCharTypeCombo.SelectedIndex = 4;	break;
+			case AlnumCharType.NABCC:	_EnglishCharTypeCombo.SelectedIndex = 5;	break;
+			// Unlisted values, JohoNatural included, select position 0.
+			default: /* JohoNatural */			_EnglishCharTypeCombo.SelectedIndex = 0;	break;
 			}
 			_JapaneseCharTypeCombo.SelectedIndex = (int) value.jaCharType;
 			_DispCharTypeCombo.SelectedIndex = (int) value.tenjiMode;
