@@ -299,10 +299,7 @@ namespace Sgry.TelnoRix.AiBTerminal {
 			int	caretStart = _OutputWindow.GetCaretIndex();
 
 			// append text
-			if( InvokeRequired )
-				_OutputWindow.Invoke( _AppendTextToOutputWindowProc, text );
-			else
-				_AppendTextToOutputWindowProc( text );
+			_AppendTextToOutputWindowProc( text );
 
 			// restore caret position
 			_OutputWindow.SetSelection( caretStart, caretStart );
