@@ -94,13 +94,13 @@ int UnregisterClassW( const unsigned short* className, void* instance )
 	int index = FindClass( name );
 	Window* window;
 	free( name );
+	if( index < 0 )
+		return 0;
 	for( window = _Windows; window != NULL; window = window->next )
 	{
 		if( window->classIndex == index )
 			return 0;
 	}
-	if( index < 0 )
-		return 0;
 	free( _ClassNames[index] );
 	_ClassNames[index] = NULL;
 	return 1;

@@ -1059,6 +1059,7 @@ namespace Sgry.TelnoRix.AT
 			private const int PINCTRL_SHIFT_TO_NEXT_LINE = 0x0101;
 			private const int WA_ACTIVE = 1;
 			private const int WA_CLICKACTIVE = 2;
+			private const string ClassName = "NbsEngine_CSharp_MessageSink";
 			#endregion
 
 			#region Private Fields
@@ -1138,7 +1139,7 @@ namespace Sgry.TelnoRix.AT
 				wndClass.cursor = IntPtr.Zero;
 				wndClass.backgroundBrush = IntPtr.Zero;
 				wndClass.menuName = null;
-				wndClass.className = "NbsEngine_CSharp_MessageSink";
+				wndClass.className = ClassName;
 				// RegisterClass returns 0 on failure. The class name must match the one passed to
 				// CreateWindowEx.
 				err = RegisterClass( ref wndClass );
@@ -1150,7 +1151,7 @@ namespace Sgry.TelnoRix.AT
 				// create window
 				_Handle = CreateWindowEx(
 						0x08000000, // MSDN says this flag is "WS_EX_NOACTIVATE"
-						"NbsEngine_CSharp_MessageSink",
+						ClassName,
 						"",
 						0x28000000, // WS_MINIMIZE|WS_DISABLED
 						0,
@@ -1172,7 +1173,7 @@ namespace Sgry.TelnoRix.AT
 			{
 				// The window class goes with the window, so a new engine can register it again.
 				DestroyWindow( _Handle );
-				UnregisterClass( "NbsEngine_CSharp_MessageSink", IntPtr.Zero );
+				UnregisterClass( ClassName, IntPtr.Zero );
 			}
 
 			private IntPtr MessageSinkWindowProc(
