@@ -55,11 +55,11 @@ namespace Sgry
 					// raw command line between its last two quotes.
 					if ( Environment.CommandLine.EndsWith( "\\\"" ) )
 					{
-						int GetArgsAppend = Environment.CommandLine.Length;
-						int lastTokenIdx = Environment.CommandLine.LastIndexOf( '"', GetArgsAppend-2 ) + 1;
+						int cmdLineLength = Environment.CommandLine.Length;
+						int lastTokenIdx = Environment.CommandLine.LastIndexOf( '"', cmdLineLength-2 ) + 1;
 						if ( lastTokenIdx != 0 )
 						{
-							lastToken = Environment.CommandLine.Substring( lastTokenIdx, GetArgsAppend-lastTokenIdx-1 );
+							lastToken = Environment.CommandLine.Substring( lastTokenIdx, cmdLineLength-lastTokenIdx-1 );
 						}
 					}
 					// The last non-option token is stored under the empty key; only the final
