@@ -352,8 +352,7 @@ namespace Sgry.TelnoRix.AiBTerminal {
 			if( InvokeRequired == true ) {
 				// Calling base.Close through a delegate avoids calling this override again on the
 				// UI thread.
-				CloseMethod	force = base.Close;
-				Invoke( force );
+				Invoke( new CloseMethod(base.Close) );
 			} else {
 				base.Close();
 			}
@@ -672,12 +671,12 @@ namespace Sgry.TelnoRix.AiBTerminal {
 				loc.TryGetString( "AiBTerminalForm._MI_Help_VersionInfo.Text", _MI_Help_VersionInfo );
 
 			// labels
-			loc.TryGetString( "AiBTerminalForm._OutputWindowLabel.Text", (Control)_OutputWindowLabel );
-			loc.TryGetString( "AiBTerminalForm._InputWindowLabel.Text", (Control)_InputWindowLabel );
+			loc.TryGetString( "AiBTerminalForm._OutputWindowLabel.Text", _OutputWindowLabel );
+			loc.TryGetString( "AiBTerminalForm._InputWindowLabel.Text", _InputWindowLabel );
 
 			// dialogs
-			loc.TryGetString( "CompletionListDialog.Text", (Control)_CompletionListDialog );
-			loc.TryGetString( "HistoryListDialog.Text", (Control)_HistoryListDialog );
+			loc.TryGetString( "CompletionListDialog.Text", _CompletionListDialog );
+			loc.TryGetString( "HistoryListDialog.Text", _HistoryListDialog );
 
 			// accessible name sync
 			_OutputWindow.AccessibleName = _OutputWindowLabel.Text;
@@ -856,7 +855,7 @@ namespace Sgry.TelnoRix.AiBTerminal {
 		delegate void ScrollToCaretMethod();
 		delegate bool SetFocusMethod();
 		delegate void CloseMethod();
-		delegate void SetSelectionMethod( int start, int length );
+		delegate void SetSelectionMethod( int anchor, int caret );
 		delegate string GetTextMethod();
 		#endregion
 	}

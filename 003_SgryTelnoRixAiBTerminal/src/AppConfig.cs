@@ -101,13 +101,13 @@ namespace Sgry.TelnoRix.AiBTerminal {
 		/// </summary>
 		public void SavePreferences( bool usingBraille, BrailleConfig brailleConfig, DeviceConfig deviceConfig )
 		{
-			StringWriter text = new StringWriter();
-			text.WriteLine( "CursorOnOutputLine=" + _CursorOnOutputLine );
-			text.WriteLine( "UsingBraille=" + usingBraille );
-			ConfigFields.Write( text, "BrailleConfig", brailleConfig );
-			ConfigFields.Write( text, "DeviceConfig", deviceConfig );
+			StringWriter writer = new StringWriter();
+			writer.WriteLine( "CursorOnOutputLine=" + _CursorOnOutputLine );
+			writer.WriteLine( "UsingBraille=" + usingBraille );
+			ConfigFields.Write( writer, "BrailleConfig", brailleConfig );
+			ConfigFields.Write( writer, "DeviceConfig", deviceConfig );
 			Directory.CreateDirectory( Path.GetDirectoryName(PreferencesFilePath) );
-			File.WriteAllText( PreferencesFilePath, text.ToString() );
+			File.WriteAllText( PreferencesFilePath, writer.ToString() );
 		}
 		#endregion
 
