@@ -135,25 +135,25 @@ namespace Sgry.TelnoRix.AiBEdit
 				}
 			}
 
-			string str;
-			bool flag;
+			string setting;
+			bool boolValue;
 			int[] numbers;
-			if( values.TryGetValue("WindowMaximized", out str) && Boolean.TryParse(str, out flag) )
-				WindowMaximized = flag;
-			if( values.TryGetValue("WindowLocation", out str) && (numbers = ParseInts(str)) != null )
+			if( values.TryGetValue("WindowMaximized", out setting) && Boolean.TryParse(setting, out boolValue) )
+				WindowMaximized = boolValue;
+			if( values.TryGetValue("WindowLocation", out setting) && (numbers = ParseInts(setting)) != null )
 				WindowLocation = new Point( numbers[0], numbers[1] );
-			if( values.TryGetValue("WindowSize", out str) && (numbers = ParseInts(str)) != null )
+			if( values.TryGetValue("WindowSize", out setting) && (numbers = ParseInts(setting)) != null )
 				WindowSize = new Size( numbers[0], numbers[1] );
-			if( values.TryGetValue("EngineType", out str) )
-				EngineType = str;
-			if( values.TryGetValue("UseSmartHome", out str) && Boolean.TryParse(str, out flag) )
-				UseSmartHome = flag;
-			if( values.TryGetValue("AutoIndentMode", out str) && Enum.IsDefined(typeof(AutoIndentMode), str) )
-				AutoIndentMode = (AutoIndentMode)Enum.Parse( typeof(AutoIndentMode), str );
-			if( values.TryGetValue("UsingBraille", out str) && Boolean.TryParse(str, out flag) )
-				UsingBraille = flag;
-			if( values.TryGetValue("FindCondition.Pattern", out str) )
-				FindCondition.Pattern = str;
+			if( values.TryGetValue("EngineType", out setting) )
+				EngineType = setting;
+			if( values.TryGetValue("UseSmartHome", out setting) && Boolean.TryParse(setting, out boolValue) )
+				UseSmartHome = boolValue;
+			if( values.TryGetValue("AutoIndentMode", out setting) && Enum.IsDefined(typeof(AutoIndentMode), setting) )
+				AutoIndentMode = (AutoIndentMode)Enum.Parse( typeof(AutoIndentMode), setting );
+			if( values.TryGetValue("UsingBraille", out setting) && Boolean.TryParse(setting, out boolValue) )
+				UsingBraille = boolValue;
+			if( values.TryGetValue("FindCondition.Pattern", out setting) )
+				FindCondition.Pattern = setting;
 			ConfigFields.Read( values, "AzukiOption", AzukiOption );
 			ConfigFields.Read( values, "DeviceConfig", DeviceConfig );
 			ConfigFields.Read( values, "BrailleConfig", BrailleConfig );

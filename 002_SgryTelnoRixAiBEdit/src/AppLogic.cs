@@ -678,7 +678,7 @@ namespace Sgry.TelnoRix.AiBEdit
 			// The index is taken before removal so the document that moves into that slot becomes
 			// active. When the last document is closed, the index steps back one.
 			int idx = _Documents.IndexOf( doc );
-			DocViewMon_Remove( doc );
+			DocViewMan_Remove( doc );
 			if( ActiveDocument == doc )
 			{
 				if( _Documents.Count <= idx )
@@ -822,7 +822,7 @@ namespace Sgry.TelnoRix.AiBEdit
 			// staying open beside it.
 			if( _ActiveDocument != null && _ActiveDocument.IsNewFile )
 			{
-				DocViewMon_Remove( _ActiveDocument );
+				DocViewMan_Remove( _ActiveDocument );
 				_ActiveDocument.Dispose();
 				_ActiveDocument = null;
 			}
@@ -1134,7 +1134,7 @@ namespace Sgry.TelnoRix.AiBEdit
 
 			// hook events of the control
 			editor.Dock = DockStyle.Fill;
-			editor.KeyUp += DocViewMon_Control_KeyUp;
+			editor.KeyUp += DocViewMan_Control_KeyUp;
 			doc.Editor.DirtyStateChanged += Document_DirtyStateChanged;
 
 			// Register document instance at first of list
@@ -1163,7 +1163,7 @@ namespace Sgry.TelnoRix.AiBEdit
 			}
 		}
 
-		void DocViewMon_Remove( Document doc )
+		void DocViewMan_Remove( Document doc )
 		{
 			// disable control to do not allow user's input...
 			// because rare case fires a bug that "not disabled text box
@@ -1195,7 +1195,7 @@ namespace Sgry.TelnoRix.AiBEdit
 		/// <summary>
 		/// インサートキー押下時のみ反応するイベントハンドラです。
 		/// </summary>
-		void DocViewMon_Control_KeyUp( object sender, System.Windows.Forms.KeyEventArgs e )
+		void DocViewMan_Control_KeyUp( object sender, System.Windows.Forms.KeyEventArgs e )
 		{
 			if( e.KeyData == System.Windows.Forms.Keys.Insert )
 			{
@@ -1285,7 +1285,7 @@ namespace Sgry.TelnoRix.AiBEdit
 			{
 				foreach( MyMenuItem mi in form.WindowMenu.MenuItems )
 				{
-					if( mi.Tag == (object)doc )
+					if( mi.Tag == doc )
 						return mi;
 				}
 				return null;
@@ -1301,22 +1301,22 @@ namespace Sgry.TelnoRix.AiBEdit
 				mi.Dispose();
 			}
 
-			public static void AlertFailedToOpenFile( AiBEditForm form, string filePath, Exception ex )
+			public static void AlertFailedToOpenFile( AiBEditForm form, string fileName, Exception ex )
 			{
 				string fmtMessage = AppLogic.Localizer.TryGetString(
 										"AiBEditForm.Msg_FailedToOpenFile",
 										"Failed to open file \"{0}\". {1}" );
-				NbsMessageBox.Show( form, string.Format(fmtMessage, filePath, ex.Message),
+				NbsMessageBox.Show( form, string.Format(fmtMessage, fileName, ex.Message),
 									MessageBoxButtons.OK, MessageBoxIcon.Hand );
 			}
 
-			public static void AlertFailedToSaveFile_ReadOnly( AiBEditForm form, string fileName )
+			public static void AlertFailedToSaveFile_ReadOnly( AiBEditForm form, string filePath )
 			{
 				string fmtMessage = AppLogic.Localizer.TryGetString(
 										"AiBEditForm.Msg_CannotWriteToReadonlyFile",
 										"Cannot write into a read only file. {0} is readonly." );
 				NbsMessageBox.Show( form,
-									string.Format(fmtMessage, fileName) );
+									string.Format(fmtMessage, filePath) );
 			}
 
 			public static void AlertFailedToSaveFile( AiBEditForm form, Exception ex )
