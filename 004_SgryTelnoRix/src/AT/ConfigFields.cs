@@ -15,11 +15,11 @@ namespace Sgry.TelnoRix.AT
 		/// <summary>
 		/// Writes each public field of a settings object as "PREFIX.FIELD=value" (a device as its ID).
 		/// </summary>
-		public static void Write( TextWriter writer, string prefix, object obj )
+		public static void Write( TextWriter writer, string prefix, object settings )
 		{
-			foreach( FieldInfo field in obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance) )
+			foreach( FieldInfo field in settings.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance) )
 			{
-				object value = field.GetValue( obj );
+				object value = field.GetValue( settings );
 				if( value is BrailleDevice )
 					value = ((BrailleDevice)value).ID;
 				writer.WriteLine( "{0}.{1}={2}", prefix, field.Name, Convert.ToString(value, CultureInfo.InvariantCulture) );
@@ -30,9 +30,9 @@ namespace Sgry.TelnoRix.AT
 		/// Sets the public fields of a settings object from "PREFIX.FIELD" values and returns it
 		/// (boxed, for a structure); a field without a readable value keeps its own.
 		/// </summary>
-		public static object Read( Dictionary<string, string> values, string prefix, object obj )
+		public static object Read( Dictionary<string, string> values, string prefix, object settings )
 		{
-			foreach( FieldInfo field in obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance) )
+			foreach( FieldInfo field in settings.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance) )
 			{
 				string str;
 				if( values.TryGetValue(prefix + "." + field.Name, out str) == false )
@@ -40,18 +40,18 @@ namespace Sgry.TelnoRix.AT
 				try
 				{
 					if( field.FieldType == typeof(BrailleDevice) )
-						field.SetValue( obj, BrailleDevice.FromID(Int32.Parse(str)) );
+						field.SetValue( settings, BrailleDevice.FromID(Int32.Parse(str)) );
 					else if( field.FieldType.IsEnum )
-						field.SetValue( obj, Enum.Parse(field.FieldType, str) );
+						field.SetValue( settings, Enum.Parse(field.FieldType, str) );
 					else
-						field.SetValue( obj, Convert.ChangeType(str, field.FieldType, CultureInfo.InvariantCulture) );
+						field.SetValue( settings, Convert.ChangeType(str, field.FieldType, CultureInfo.InvariantCulture) );
 				}
 				catch( FormatException )
 				{} // keeps the default
 				catch( ArgumentException )
 				{} // keeps the default
 			}
-			return obj;
+			return settings;
 		}
 	}
 }

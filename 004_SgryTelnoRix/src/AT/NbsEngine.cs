@@ -347,27 +347,27 @@ namespace Sgry.TelnoRix.AT
 				// A negative value is stored as -5 and sent as 2, zero as 0 and 0, and a positive
 				// value as 5 and 1. The stored value changes even when the driver is older than
 				// 2.0 and the call is skipped.
-				int width;
+				int statusType;
 
 				// for PinCtrl 1.1
 				if( value < 0 )
 				{
 					_StatusWidth = -5;
-					width = 2;
+					statusType = 2;
 				}
 				else if( value == 0 )
 				{
 					_StatusWidth = 0;
-					width = 0;
+					statusType = 0;
 				}
 				else
 				{
 					_StatusWidth = 5;
-					width = 1;
+					statusType = 1;
 				}
 
 				// do change actually
-				this.PinCtrlSetPinStatus( width );
+				this.PinCtrlSetPinStatus( statusType );
 			}
 		}
 		#endregion
@@ -773,13 +773,13 @@ namespace Sgry.TelnoRix.AT
 				// char attr
 				if( value.JapaneseCoding == JapaneseCoding.KanTenji )
 				{
-					NbsEngine.PinCtrlSetPinCharAttr( 1 );
+					NbsEngine.PinCtrlSetPinCharAttr( TRUE );
 					NbsEngine.PinCtrlSetPinCharDetail( 0 );
 					NbsEngine.PinCtrlSetPinTenKanji( TRUE );
 				}
 				else if( value.JapaneseCoding == JapaneseCoding.RokuTenKanji )
 				{
-					NbsEngine.PinCtrlSetPinCharAttr( 1 );
+					NbsEngine.PinCtrlSetPinCharAttr( TRUE );
 					NbsEngine.PinCtrlSetPinCharDetail( 0 );
 					NbsEngine.PinCtrlSetPinTenKanji( 0 );
 				}
@@ -787,7 +787,7 @@ namespace Sgry.TelnoRix.AT
 				{
 					// Only the detail flag changes here. Char attr and TenKanji keep whatever was
 					// set before.
-					NbsEngine.PinCtrlSetPinCharDetail( 1 );
+					NbsEngine.PinCtrlSetPinCharDetail( TRUE );
 				}
 				else
 				{
@@ -798,28 +798,28 @@ namespace Sgry.TelnoRix.AT
 				// eiji
 				if( value.EnglishCoding == EnglishCoding.Grade1 )
 				{
-					NbsEngine.PinCtrlSetPinEiji( 0 );
+					NbsEngine.PinCtrlSetPinEiji( (int)EnglishCoding.Grade1 );
 				}
 				else if( value.EnglishCoding == EnglishCoding.Grade2 )
 				{
-					NbsEngine.PinCtrlSetPinEiji( 5 );
+					NbsEngine.PinCtrlSetPinEiji( (int)EnglishCoding.Grade2 );
 				}
 				else if( value.EnglishCoding == EnglishCoding.NABCC )
 				{
-					NbsEngine.PinCtrlSetPinEiji( 4 );
+					NbsEngine.PinCtrlSetPinEiji( (int)EnglishCoding.NABCC );
 				}
 				else if( value.EnglishCoding == EnglishCoding.JouhouKomoji )
 				{
-					NbsEngine.PinCtrlSetPinEiji( 2 );
+					NbsEngine.PinCtrlSetPinEiji( (int)EnglishCoding.JouhouKomoji );
 				}
 				else if( value.EnglishCoding == EnglishCoding.JouhouOhmoji )
 				{
-					NbsEngine.PinCtrlSetPinEiji( 3 );
+					NbsEngine.PinCtrlSetPinEiji( (int)EnglishCoding.JouhouOhmoji );
 				}
 				else
 				{
 					// Every EnglishCoding not listed above maps to 1.
-					NbsEngine.PinCtrlSetPinEiji( 1 ); // for detail mode
+					NbsEngine.PinCtrlSetPinEiji( (int)EnglishCoding.JouhouNatural ); // for detail mode
 				}
 
 				// tenyaku
@@ -1125,7 +1125,7 @@ namespace Sgry.TelnoRix.AT
 				}
 
 				// register a window class
-				int err;
+				int atom;
 				// The delegate is kept in a field so the garbage collector cannot reclaim it while
 				// the native window class still holds a pointer to it as its window procedure.
 				_MessageSinkWindowProc = new WindowProc( MessageSinkWindowProc );
@@ -1142,8 +1142,8 @@ namespace Sgry.TelnoRix.AT
 				wndClass.className = ClassName;
 				// RegisterClass returns 0 on failure. The class name must match the one passed to
 				// CreateWindowEx.
-				err = RegisterClass( ref wndClass );
-				if( err == 0 )
+				atom = RegisterClass( ref wndClass );
+				if( atom == 0 )
 				{
 					throw new NbsException( "Failed to register window class of the message-sink." );
 				}
@@ -1224,8 +1224,8 @@ namespace Sgry.TelnoRix.AT
 					{
 						// For all other keys the key code is taken from lparam, not wparam, and
 						// only KeyDown is raised.
-						Keys keyChar = (Keys)(int)lparam;
-						_Engine.OnKeyDown( new KeyEventArgs( keyChar ) );
+						Keys keyCode = (Keys)(int)lparam;
+						_Engine.OnKeyDown( new KeyEventArgs( keyCode ) );
 					}
 					break;
 				
@@ -1251,13 +1251,13 @@ namespace Sgry.TelnoRix.AT
 				{
 					// The low word of wparam is the activation state, and lparam is the handle
 					// that receives focus.
-					int isActivating = (int)wparam & 0xffff;
-					if( isActivating == WA_ACTIVE || isActivating == WA_CLICKACTIVE ) // if activating
+					int activationState = (int)wparam & 0xffff;
+					if( activationState == WA_ACTIVE || activationState == WA_CLICKACTIVE ) // if activating
 					{
 						if( (int)lparam != 0 ) // and not minimized
 						{
 							// force activate
-							IntPtr hwnd = (IntPtr)lparam;
+							IntPtr hwnd = lparam;
 							Control ctrl = Control.FromHandle( hwnd );
 							ctrl.Focus();
 							// Returning 1 here keeps the message from further processing.

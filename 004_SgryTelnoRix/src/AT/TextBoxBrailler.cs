@@ -38,14 +38,14 @@ namespace Sgry.TelnoRix.AT
 				}
 
 				// handle printable chars
-				char c = (char)(int)e.KeyCode;
+				char c = (char)e.KeyCode;
 				if( Char.IsControl( c ) && c != '\\' && c != '|' && key != Keys.Tab && key != Keys.Return )
 				{
 					return; // this block is required to handle '\' and '|' as a printable chars
 				}
 
 				// handle TAB key
-				if( textBox.AcceptsTab && (int)e.KeyCode == 9
+				if( textBox.AcceptsTab && key == Keys.Tab
 				 && !e.Alt && !e.Control )
 				{
 					UpdateDisplay();
@@ -68,16 +68,16 @@ namespace Sgry.TelnoRix.AT
 			{
 				TextBox textBox = _ActiveControl;
 				
-				int index = NativeApi.GetCaretIndex( textBox );
+				NativeApi.GetCaretIndex( textBox );
 				
 				// prepare optimized data
-				int curLineBegin, caretColumn;
-				NativeApi.GetCaretIndex( textBox, out curLineBegin, out caretColumn );
+				int curLineIndex, caretColumn;
+				NativeApi.GetCaretIndex( textBox, out curLineIndex, out caretColumn );
 				
 				int curLineHeadIndex;
 				int selStart, selEnd;
-				string line = NativeApi.GetLine( textBox.Handle, curLineBegin );
-				curLineHeadIndex = NativeApi.GetLineHeadIndex( textBox.Handle, curLineBegin );
+				string line = NativeApi.GetLine( textBox.Handle, curLineIndex );
+				curLineHeadIndex = NativeApi.GetLineHeadIndex( textBox.Handle, curLineIndex );
 				if( NativeApi.IsSelectingToEnd(textBox) )
 				{   // when selecting to head
 					Utl.GetSelectionState_WhenSelectingToEnd( textBox, caretColumn, out selStart, out selEnd );
