@@ -38,7 +38,7 @@ namespace Sgry.TelnoRix.Compilation
 			Application.EnableVisualStyles();
 
 			// make the compiler
-			string argument = String.Join( " ", args.Skip(1).Select( delegate( string a ) { return a.Contains(" ") ? "\""+a+"\"" : a; } ) );
+			string argument = String.Join( " ", args.Skip(1).Select( delegate( string arg ) { return arg.Contains(" ") ? "\""+arg+"\"" : arg; } ) );
 			Compiler compiler;
 			if( args[0] == "csc" )
 				compiler = new CscCompiler( argument, Environment.CurrentDirectory );

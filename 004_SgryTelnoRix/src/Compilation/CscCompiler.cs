@@ -107,14 +107,14 @@ namespace Sgry.TelnoRix.Compilation
 			if( match.Success )
 			{
 				string msg;
-				ResultType resutlType;
+				ResultType resultType;
 
-				resutlType = match.Groups[1].ToString() == "error"
+				resultType = match.Groups[1].ToString() == "error"
 							? ResultType.Error
 							: ResultType.Warning;
 				msg = match.Groups[2].ToString().TrimStart();
 				
-				return new ResultItem( msg, "", 0, 0, resutlType );
+				return new ResultItem( msg, "", 0, 0, resultType );
 			}
 
 			return null;

@@ -80,16 +80,16 @@ namespace Sgry.TelnoRix.Compilation
 			for( int i=0; i<_Compiler.Results.Count; i++ )
 			{
 				var item = new ListViewItem();
-				ResultItem rst = _Compiler.Results[i];
+				ResultItem result = _Compiler.Results[i];
 
 				// The item number is prefixed so a screen reader or braille display announces the
 				// position of each error.
-				item.Text = String.Format( "{0} {1}", i+1, rst.Message );
-				item.SubItems.Add( rst.FilePath );
-				item.SubItems.Add( rst.LineIndex.ToString() );
+				item.Text = String.Format( "{0} {1}", i+1, result.Message );
+				item.SubItems.Add( result.FilePath );
+				item.SubItems.Add( result.LineIndex.ToString() );
 				// Four texts are added but only three columns exist; the fourth is kept for
 				// OpenErrorLocationWithEditor, which reads indexes 1 to 3.
-				item.SubItems.Add( rst.ColumnIndex.ToString() );
+				item.SubItems.Add( result.ColumnIndex.ToString() );
 				_ListView.Items.Add( item );
 			}
 

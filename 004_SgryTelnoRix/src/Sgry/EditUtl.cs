@@ -99,10 +99,10 @@ namespace Sgry
 		);
 
 		[DllImport( "user32", EntryPoint = "GetWindowLongW" )]
-		static extern IntPtr GetWindowLongW( IntPtr hWnd, int /*index*/code );
+		static extern IntPtr GetWindowLongW( IntPtr hWnd, int index );
 
 		[DllImport( "user32", EntryPoint = "SetWindowLongW" )]
-		static extern IntPtr SetWindowLongW( IntPtr hWnd, int /*int32*/ code, IntPtr /*int32*/ newLong );
+		static extern IntPtr SetWindowLongW( IntPtr hWnd, int index, IntPtr /*int32*/ newLong );
 
 
 		#region Utility functions
@@ -205,13 +205,13 @@ namespace Sgry
 
 			int charIndex;
 			int lineHead = this.GetLineHeadIndex( hWnd, lineIndex );
-			int nextLineIndex = this.GetLineHeadIndex( hWnd, lineIndex + 1 );
+			int nextLineHead = this.GetLineHeadIndex( hWnd, lineIndex + 1 );
 			// EM_LINEINDEX returns -1 past the last line. Length + 1 lets the clamp below land on
 			// the end of the text. For "ab\r\ncd" (length 6), line 1 with column 10 gives 4 + 10 =
 			// 14, clamped to 6.
-			if( nextLineIndex == -1 )
+			if( nextLineHead == -1 )
 			{
-				nextLineIndex = GetTextLength( hWnd ) + 1;
+				nextLineHead = GetTextLength( hWnd ) + 1;
 			}
 
 			// A zero or negative column gives the line head.
@@ -221,9 +221,9 @@ namespace Sgry
 				charIndex = lineHead + columnIndex;
 				// The result is kept below the next line's head and at most at the line's end, so a
 				// long column never spills into the following line nor into a "\r\n".
-				if( nextLineIndex <= charIndex )
+				if( nextLineHead <= charIndex )
 				{
-					charIndex = Math.Min( nextLineIndex - 1, lineHead + GetLineLength( hWnd, lineIndex ) );
+					charIndex = Math.Min( nextLineHead - 1, lineHead + GetLineLength( hWnd, lineIndex ) );
 				}
 			}
 			else
@@ -342,19 +342,19 @@ namespace Sgry
 		/// <returns>ꂽs</returns>
 		public virtual unsafe string GetLine( IntPtr hWnd, int lineIndex )
 		{
-			string str;
+			string line;
 			int strLength = this.GetLineLength( hWnd, lineIndex );
-			char[] strChars = new char[strLength + 1];
-			fixed( char* pSrcString = strChars )
+			char[] buffer = new char[strLength + 1];
+			fixed( char* pBuffer = buffer )
 			{
 				// ̐擪ɁA]MƂĕKvȕmۂ
-				strChars[0] = (char)strLength;
+				buffer[0] = (char)strLength;
 				// The line number travels in wParam as a pointer-sized integer.
-				SendMessage( hWnd, EM_GETLINE, (void*)lineIndex, pSrcString );
-				str = new string( pSrcString );
+				SendMessage( hWnd, EM_GETLINE, (void*)lineIndex, pBuffer );
+				line = new string( pBuffer );
 			}
 
-			return str;
+			return line;
 		}
 
 		/// <summary>
@@ -521,8 +521,8 @@ namespace Sgry
 		/// <returns>ǂݎp݂̂Ԃłꍇ true Ԃ܂</returns>
 		public virtual bool IsReadonly( IntPtr hWnd )
 		{
-			int code = (int)GetWindowLongW( hWnd, GWL_STYLE );
-			return ( (code & ES_READONLY) != 0 );
+			int style = (int)GetWindowLongW( hWnd, GWL_STYLE );
+			return ( (style & ES_READONLY) != 0 );
 		}
 
 		/// <summary>
@@ -556,8 +556,8 @@ namespace Sgry
 		/// <returns>¢Ȃ true Ԃ܂sȂ̂ł false Ԃ܂</returns>
 		public virtual bool IsMultiline( IntPtr hWnd )
 		{
-			int code = (int)GetWindowLongW( hWnd, GWL_STYLE );
-			return ( (code & ES_MULTILINE) != 0 );
+			int style = (int)GetWindowLongW( hWnd, GWL_STYLE );
+			return ( (style & ES_MULTILINE) != 0 );
 		}
 
 		/// <summary>
@@ -570,18 +570,18 @@ namespace Sgry
 		{
 			// Style edits read the current style word and change single bits, so unrelated styles
 			// are kept.
-			int code = (int)GetWindowLongW( hWnd, GWL_STYLE );
+			int style = (int)GetWindowLongW( hWnd, GWL_STYLE );
 			if( isMultiline )
 			{
 				// Turning multi-line on also adds a vertical scroll bar. Turning it off clears
 				// only ES_MULTILINE and leaves WS_VSCROLL as it was.
-				code |= ES_MULTILINE | WS_VSCROLL;
+				style |= ES_MULTILINE | WS_VSCROLL;
 			}
 			else
 			{
-				code &= ~(ES_MULTILINE);
+				style &= ~(ES_MULTILINE);
 			}
-			SetWindowLong( hWnd, GWL_STYLE, code );
+			SetWindowLong( hWnd, GWL_STYLE, style );
 		}
 
 		/// <summary>
@@ -592,8 +592,8 @@ namespace Sgry
 		/// <returns>List8 l</returns>
 		public virtual bool AcceptsReturn( IntPtr hWnd )
 		{
-			int code = (int)GetWindowLongW( hWnd, GWL_STYLE );
-			return ( (code & ES_WANTRETURN) != 0 );
+			int style = (int)GetWindowLongW( hWnd, GWL_STYLE );
+			return ( (style & ES_WANTRETURN) != 0 );
 		}
 
 		/// <summary>
@@ -604,16 +604,16 @@ namespace Sgry
 		/// <param name="acceptsReturn">l</param>
 		public virtual void SetAcceptsReturn( IntPtr hWnd, bool acceptsReturn )
 		{
-			int code = (int)GetWindowLongW( hWnd, GWL_STYLE );
+			int style = (int)GetWindowLongW( hWnd, GWL_STYLE );
 			if( acceptsReturn )
 			{
-				code |= ES_WANTRETURN;
+				style |= ES_WANTRETURN;
 			}
 			else
 			{
-				code &= ~(ES_WANTRETURN);
+				style &= ~(ES_WANTRETURN);
 			}
-			SetWindowLong( hWnd, GWL_STYLE, code );
+			SetWindowLong( hWnd, GWL_STYLE, style );
 		}
 
 		#endregion
@@ -664,11 +664,11 @@ namespace Sgry
 
 		#region Setter/Getter Win32 API class/window functions
 
-		static int SetWindowLong( IntPtr hWnd, int /*index*/code, int /*int32*/newLong )
+		static int SetWindowLong( IntPtr hWnd, int index, int /*int32*/newLong )
 		{
 			// SetWindowLongW works with pointer-sized values. This narrows the previous style to
 			// int.
-			return (int)SetWindowLongW( hWnd, code, new IntPtr( newLong ) );
+			return (int)SetWindowLongW( hWnd, index, new IntPtr( newLong ) );
 		}
 
 		#endregion
