@@ -1,6 +1,6 @@
 /*
  * Stand-in for PinCtrl.dll, the driver of the braille display that NbsEngine
- * (004_SgryTelnoRix/src/AT/NbsEngine.cs) calls. There is no device behind it: it reports driver
+ * (Sgry.TelnoRix/src/AT/NbsEngine.cs) calls. There is no device behind it: it reports driver
  * version 2.0 (so NbsEngine uses the 2.0 forms of PinCtrlInit and PinCtrlWrite, which share their
  * entry points with the 1.x forms), keeps the settings it is given and returns them on the matching
  * Get calls, and lets init, attach and lock succeed.

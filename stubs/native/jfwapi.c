@@ -1,6 +1,6 @@
 /*
  * Stand-in for jfwapi, the API library of the screen reader JAWS that JawsSpeaker
- * (004_SgryTelnoRix/src/Sgry/JawsSpeaker.cs) calls. No reader is behind it: JAWS counts as running
+ * (Sgry.TelnoRix/src/Sgry/JawsSpeaker.cs) calls. No reader is behind it: JAWS counts as running
  * only while AIB_SPEECH_LOG is set, and each spoken text and each stop is appended to that file as
  * a line, "jaws: speak <text>" or "jaws: stop".
  */

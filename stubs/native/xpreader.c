@@ -1,6 +1,6 @@
 /*
  * Stand-in for xpreader, the API library of the screen reader XP Reader that XpReaderSpeaker
- * (004_SgryTelnoRix/src/Sgry/XpReaderSpeaker.cs) calls. No reader is behind it: XP Reader counts as
+ * (Sgry.TelnoRix/src/Sgry/XpReaderSpeaker.cs) calls. No reader is behind it: XP Reader counts as
  * running only while AIB_SPEECH_LOG is set, and each spoken text and each stop is appended to that
  * file as a line, "xpreader: speak <text>" or "xpreader: stop".
  */
