@@ -188,7 +188,6 @@ void keybd_event( unsigned char vk, unsigned char scanCode, unsigned int flags, 
 int MessageBeep( unsigned int type ) { return 0; }
 int ShowWindow( void* hWnd, int command ) { return 0; }
 void* GetParent( void* hWnd ) { return NULL; }
-int GetWindowRect( void* hWnd, void* rect ) { return 0; }
 int GetClientRect( void* hWnd, void* rect ) { return 0; }
 int GetCaretPos( void* point ) { return 0; }
 int SetCaretPos( int x, int y ) { return 0; }

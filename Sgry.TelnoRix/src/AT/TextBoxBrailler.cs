@@ -68,8 +68,6 @@ namespace Sgry.TelnoRix.AT
 			{
 				TextBox textBox = _ActiveControl;
 				
-				NativeApi.GetCaretIndex( textBox );
-				
 				// prepare optimized data
 				int curLineIndex, caretColumn;
 				NativeApi.GetCaretIndex( textBox, out curLineIndex, out caretColumn );
@@ -321,7 +319,6 @@ namespace Sgry.TelnoRix.AT
 				public static void SetSelectionTo( TextBox textBox, int newCaretIndex )
 				{
 					int anchor;
-					NativeApi.GetCaretIndex( textBox );
 					anchor = NativeApi.GetSelectionAnchor( textBox );
 
 					// The anchor stays fixed and only the caret side moves. When the caret ends up

@@ -55,7 +55,7 @@ namespace Sgry
 		}
 		/// <summary>
 		/// Fields stay in Win32 RECT order because the struct's address goes straight to
-		/// GetWindowRect and GetClientRect.
+		/// GetClientRect.
 		/// </summary>
 		protected struct RECT {
 			public int left;
@@ -66,9 +66,6 @@ namespace Sgry
 
 		[DllImport( "user32", EntryPoint = "GetParent" )]
 		protected static extern IntPtr GetParent( IntPtr window );
-
-		[DllImport( "user32", EntryPoint = "GetWindowRect" )]
-		protected static extern unsafe int GetWindowRect( IntPtr window, RECT* rect );
 
 		[DllImport( "user32", EntryPoint = "GetClientRect" )]
 		protected static extern unsafe int GetClientRect( IntPtr window, RECT* rect );
